@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/*
+ * Private helper class.
+ */
+public static class Helper {
+  public static readonly int MAX_ALERTS = 3;
+
+  private static string lastAlertHash;
+
+  private static bool actionListenerRegistered = false;
+  private static List<Action<string>> alertButtonActionStacḱ = new List<Action<string>>();
+
+  public static bool IsAlertShowing() {
+    return alertButtonActionStacḱ.Count > 0;
+  }
+
+  public static void ShowAlert(Notification notification, Action<string> buttonAction = null) {
+    ShowAlert(notification.title, notification.message, notification.confirm, notification.cancel, buttonAction);
+  }
+
+  public static void ShowAlert(string title, string message, string confirmButton = null, string cancelButton = null, Action<string> buttonAction = null) {
+    string hash = title + "-" + message + "-" + confirmButton + "-" + cancelButton;
+    
+    // don't pop up same notification twice
+    if (hash == lastAlertHash)
+      return;
+
+    lastAlertHash = hash;
+
+    if (alertButtonActionStacḱ.Count >= MAX_ALERTS)
+      return;
+
+    Debug.Log("Alert: " + title + "; " + message + "; " + confirmButton + "; " + cancelButton);
+    
+    Helper.PushAlertAction(buttonAction);
+    
+    if (String.IsNullOrEmpty(confirmButton) && String.IsNullOrEmpty(cancelButton))
+      confirmButton = "Okay";
+    
+    if (Application.isMobilePlatform) {
+      EtceteraAndroid.showAlert(title, message, confirmButton, cancelButton);
+    } else {
+      Singelton<Alert>.Instance.PushMessage(new Alert.Message(title, message, confirmButton, cancelButton));
+    }
+  }
+
+  public static void PushAlertAction(Action<string> buttonAction) {
+    if (!actionListenerRegistered) {
+      actionListenerRegistered = true;
+
+      Action<string> clickedAction = delegate(string button) {
+        Action<string> action = alertButtonActionStacḱ[alertButtonActionStacḱ.Count - 1];
+        if (action != null)
+          action(button);
+        PopAlertAction();
+      };
+
+      if (Application.isMobilePlatform) {
+        EtceteraAndroidManager.alertButtonClickedEvent += clickedAction;
+        EtceteraAndroidManager.alertCancelledEvent += () => clickedAction(null);
+      } else {
+        Alert.alertButtonClickEvent += clickedAction;
+      }
+    }
+    alertButtonActionStacḱ.Add(buttonAction);
+  }
+
+  public static void PopAlertAction() {
+    alertButtonActionStacḱ.RemoveAt(alertButtonActionStacḱ.Count - 1);
+  }
+}

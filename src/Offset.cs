@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class Offset : MonoBehaviour {
+
+  public Vector3 offset;
+
+  void OnEnable() {
+    transform.position += offset;
+  }
+}

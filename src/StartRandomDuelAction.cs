@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class StartRandomDuelAction : UIAction {
+
+	void OnAction() {
+		Singelton<SocialController>.Instance.StartDuel (null);		
+	}
+}
