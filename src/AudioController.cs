@@ -66,7 +66,7 @@ public class AudioController : Singelton<AudioController> {
 
 	public void Reset() {
 		Debug.Log ("reset");
-		Toolkit.FadeOut (sourceOverlay, minLevel: 1f);
+		Toolkit.FadeOut (sourceOverlay, fadeDuration: 1f);
 	}
 
 	public void OnPause() {
@@ -78,24 +78,24 @@ public class AudioController : Singelton<AudioController> {
 	}
 
 	public void PlayCheereTension () {
-		Toolkit.FadeIn (cheeringTension, sourceOverlay, loop: false, minVolume: 1f, duration: 0.3f);
+		Toolkit.FadeIn (cheeringTension, sourceOverlay, loop: false, targetVolume: 1f, fadeDuration: 0.3f);
 	}
 
 	public void PlayCheereHit () {
-		Toolkit.FadeIn (GetHitClip (), sourceOverlay, loop: false, minVolume: 1f, duration: 0.3f);
+		Toolkit.FadeIn (GetHitClip (), sourceOverlay, loop: false, targetVolume: 1f, fadeDuration: 0.3f);
 	}
 
 	public void PlayCheereMiss () {
-		Toolkit.FadeIn (GetMissClip (), sourceOverlay, loop: false, minVolume: 1f, duration: 0.3f);
+		Toolkit.FadeIn (GetMissClip (), sourceOverlay, loop: false, targetVolume: 1f, fadeDuration: 0.3f);
 	}
 	
 	public void PlayWinnerJingle () {
 		Debug.Log ("winner jingle");
-		Toolkit.FadeIn (winnerJingle, sourceOverlay, loop: false, minVolume: 1f, duration: 0.3f);
+		Toolkit.FadeIn (winnerJingle, sourceOverlay, loop: false, targetVolume: 1f, fadeDuration: 0.3f);
 	}
 
 	public void PlayLooserJingle () {
 		Debug.Log("looser jingle");
-		Toolkit.FadeIn (looserJingle, sourceOverlay, loop: false, minVolume: 1f, duration: 0.3f);
+		Toolkit.FadeIn (looserJingle, sourceOverlay, loop: false, targetVolume: 1f, fadeDuration: 0.3f);
 	}
 }

@@ -81,9 +81,9 @@ internal class CacheEntry<V>
 	{
 		get
 		{
-			// Every read, even one for logging, refreshes the stamp from CurrentTimeMillis and
+			// Every read, even one for logging, refreshes the stamp from CurrentTimeSeconds and
 			// bumps the counter.
-			lastAccess = Toolkit.CurrentTimeMillis ();
+			lastAccess = Toolkit.CurrentTimeSeconds ();
 			accessCount++;
 			return value;
 		}

@@ -5,7 +5,7 @@ public static class Constants {
 	public static readonly int CACHED_PLAYERS_MAX = 100;
 	public static readonly int CACHED_PLAYERS_TTL = 3600000;
 
-	public static readonly string LEVEL_MAIN_MENU = "MainMenu";
+	public const string LEVEL_MAIN_MENU = "MainMenu";
 	public static readonly string LEVEL_DUEL = "Duel";
 
 	public static readonly int ERROR_CODE_INTERNAL_SERVER_EXCEPTION = 10;

@@ -172,3 +172,49 @@ public class Duel {
     return hash;
   }  
 }
+
+[Serializable]
+public class Player {
+  public string id { get; private set; }
+  public string name { get; set; }
+  public string avatarUrl { get; set; }
+  public List<string> friends { get; private set; }
+  public List<string> duels { get; private set; }
+
+  public Player() {
+    friends = new List<string>();
+    duels = new List<string>();
+  }
+
+  public void AttachDuelReference(Duel duel) {
+    if (!duels.Contains(duel.id))
+      duels.Add(duel.id);
+  }
+
+  public void RemoveDuelReference(string duelId) {
+    duels.Remove(duelId);
+  }
+}
+
+[Serializable]
+public class Notification {
+  public const string TYPE_DUEL_REQUEST = "duelRequest";
+  public const string TYPE_FRIEND_REQUEST = "friendRequest";
+  public const string TYPE_DUEL_HIT_MISS = "duelHitMiss";
+  public const string TYPE_DUEL_RANKING = "duelRanking";
+
+  public string type { get; private set; }
+  public string title { get; private set; }
+  public string message { get; private set; }
+  public string confirm { get; private set; }
+  public string cancel { get; private set; }
+  public string arg0 { get; private set; }
+  public string arg1 { get; private set; }
+}
+
+[Serializable]
+public class JSONResult<T> {
+  public int? errorCode { get; set; }
+  public T payload { get; set; }
+  public Notification alert { get; set; }
+}

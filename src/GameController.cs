@@ -1,5 +1,4 @@
 using UnityEngine;
-using P31.RestKit;
 using System;
 
 public class GameController : Singelton<GameController> {

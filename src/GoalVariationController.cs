@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using VoxelBusters.Utility;
 
 public class GoalVariationController : MonoBehaviour {
 

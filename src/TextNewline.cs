@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TinyJSON;
 
 public class TextNewline : MonoBehaviour {
 	private static char[] vocals = { 'a','e','i','o','u','ä','ü','ö' };

@@ -39,7 +39,7 @@ public class ToolTipController : MonoBehaviour {
 
 		this.color = new Color (1, 1, 1, Mathf.Clamp01 (this.alpha));
 
-		if (Singelton<GameController>.Instance.phase == GameController.ShootPhase.PreShoot && !this.ballTouched) {
+		if (Singelton<GameController>.Instance.phase == GameController.ShootPhase.Positioning && !this.ballTouched) {
 			this.text = Localize.Text ("TOOLTIP_TOUCH");
 		}
 
