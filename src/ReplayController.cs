@@ -69,6 +69,7 @@ public class ReplayController : MonoBehaviour {
 			this.playing = false;
 			this.GetComponent<Rigidbody> ().isKinematic = false;
 			this.GetComponent<BallController> ().Reset ();
+			Singelton<GameController>.Instance.ResetCamera ();
 		} else {
 			var from = this.recordData [this.index];
 			var to = this.recordData [this.index + 1];

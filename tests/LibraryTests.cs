@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -11,7 +12,12 @@ using Xunit;
 public class LibraryTests {
 	[Fact]
 	public void LocalizeLoadsSwitchesAndFormats() {
-		Localize.Load(new TextAsset("KEY;en;de\nT_SHOTS;$0 shots left;noch $0 Schüsse\nT_NAME;goal keeper;torwart\n"));
+		var original = Localize.Language;
+		// handlers that destroyed scene objects of other tests left behind are set aside
+		var handlers = typeof(Localize).GetField("LanguageSwitchEvent", BindingFlags.Static | BindingFlags.NonPublic);
+		var earlier = handlers.GetValue(null);
+		handlers.SetValue(null, null);
+		Localize.Load(new TextAsset("ID;en;de\nT_SHOTS;$0 shots left;noch $0 Schüsse\nT_NAME;goal keeper;torwart\n"));
 		var switched = new List<SystemLanguage>();
 		Action<SystemLanguage> listener = language => switched.Add(language);
 		Localize.LanguageSwitchEvent += listener;
@@ -25,9 +31,11 @@ public class LibraryTests {
 			Assert.Equal("GOAL KEEPER", Localize.Text("T_NAME", Localize.TextOptions.uppercase));
 			Assert.Equal("Goal keeper", Localize.Text("T_NAME", Localize.TextOptions.capitalize));
 			Assert.Equal("T_MISSING", Localize.Text("T_MISSING"));
-			Assert.Throws<InvalidOperationException>(() => Localize.Load(new TextAsset("KEY;en;xx\n")));
+			Assert.Throws<InvalidOperationException>(() => Localize.Load(new TextAsset("T_ID;en;xx\n")));
 		} finally {
 			Localize.LanguageSwitchEvent -= listener;
+			Localize.Language = original;
+			handlers.SetValue(null, earlier);
 		}
 	}
 

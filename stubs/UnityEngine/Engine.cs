@@ -68,6 +68,7 @@ namespace UnityEngine {
 		public static void Quit() {
 			foreach (var b in Behaviours(false)) Call(b, "OnApplicationQuit", null);
 			EndOfFrame();
+			PlayerPrefs.Save();
 		}
 
 		// Removes every object, coroutine and pending load and sets the clocks back, for a fresh start.
@@ -178,7 +179,7 @@ namespace UnityEngine {
 			switch (c.waitFor) {
 				case WaitForSeconds _: return Time.time >= c.resumeTime;
 				case Coroutine other: return other.done;
-				case WWW www: return www.isDone;
+				case WWW www: return www.Finish();
 				default: return true;
 			}
 		}
@@ -427,6 +428,9 @@ namespace UnityEngine {
 				}
 			});
 		}
+
+		// The frame that resumes a coroutine waiting for this request waits for its answer.
+		internal bool Finish() { return request.Wait(TimeSpan.FromSeconds(10)); }
 
 		public bool isDone { get { return request.IsCompleted; } }
 		public string error { get { return isDone ? failure : null; } }
