@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 using UnityEngine;
 
 // Drives the start (example/) the way a user types its commands, in this process.
@@ -8,10 +10,24 @@ static class Play {
 	public static string Start(string prefs = "{}", string service = null) {
 		var file = Path.GetTempFileName();
 		File.WriteAllText(file, prefs);
+		return Open(file, service);
+	}
+
+	public static string Open(string file, string service) {
 		Example.Start(service, file);
 		Do("wait 0.5");
 		return file;
 	}
+
+	// Starts as the player of a device of its own, named when a name is given.
+	public static string Player(string device, string service, string name = null) {
+		var file = Start(JsonConvert.SerializeObject(new Dictionary<string, string> { { "Device", "{\"id\":\"" + device + "\",\"platform\":\"LinuxPlayer\"}" } }), service);
+		if (name != null) Singelton<ServiceClient>.Instance.Register(name, null);
+		Do("wait 0.1");
+		return file;
+	}
+
+	public static SocialController Social { get { return Singelton<SocialController>.Instance; } }
 
 	public static string Do(params string[] commands) {
 		return string.Concat(commands.Select(Example.Run));

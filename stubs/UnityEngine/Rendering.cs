@@ -59,7 +59,8 @@ namespace UnityEngine {
 	}
 
 	public class TextMesh : Component {
-		public string text { get; set; } = "";
+		string shown = "";
+		public string text { get { return shown; } set { shown = value ?? ""; } }
 		public Color color { get; set; } = Color.white;
 		public bool richText { get; set; } = true;
 	}
