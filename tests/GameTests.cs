@@ -65,8 +65,14 @@ public class GameTests {
 		Play.Do("wait 1.5");
 		Assert.Equal(BallController.ShootResult.Miss, Ball.result);
 		Assert.Contains("audio Audio: cheeringMiss1", Play.Do("look"));
+		Play.Do("wait 2.5");
 		Play.Shoot(-6, 0.6f);
-		Play.Do("wait 4");
+		Play.Do("wait 1.5");
+		Assert.True(Ball.bounced && Ball.result == BallController.ShootResult.Miss);
+		var look = Play.Do("look");
+		Assert.Contains("audio Audio: cheeringMiss2", look);
+		Assert.Contains("audio Ball: bounce once", look);
+		Play.Do("wait 2.5");
 		Assert.Equal(1, Game.score);
 		Assert.Equal(BallController.ShootResult.Miss, Game.lastResult);
 		Assert.Contains("text GoalNumber: #2", Play.Do("look"));
@@ -91,11 +97,16 @@ public class GameTests {
 		Assert.Equal("Level2", Application.loadedLevelName);
 
 		Play.Start("{\"Level2.stars\":1,\"Level3.stars\":1}");
-		Play.Do("tap Level3", "wait 0.5");
+		Play.Do("tap Level1", "wait 0.5");
 		Game.balls = 1;
 		Play.Do("tap Ball", "press 816 192", "wait 0.3", "release", "wait 4.5");
-		Assert.Contains("audio Audio: looserJingle", Play.Do("look"));
-		Play.Do("tap Next", "wait 0.2");
+		look = Play.Do("look");
+		Assert.Contains("audio Audio: looserJingle", look);
+		Assert.Contains("disabled HUD/ScoreDialog/Next", look);
+		Assert.False(Persistence.LevelSaved(1));
+		Play.Do("tap Back", "wait 0.2", "tap Level3", "wait 0.5");
+		Game.balls = 1;
+		Play.Do("tap Ball", "press 816 192", "wait 0.3", "release", "wait 4.5", "tap Next", "wait 0.2");
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 	}
 
@@ -124,6 +135,11 @@ public class GameTests {
 		Play.Do("tap Resume", "wait 1");
 		Assert.True(!Game.pause && Time.timeScale > 0.9f, Time.timeScale.ToString());
 		Assert.True(DragRotationCameraController.Instance.draggingEnabled);
+		Play.Do("key Escape", "tap Restart", "wait 0.5");
+		Assert.Equal(5, Game.balls);
+		Assert.False(Game.pause);
+		Play.Do("tap Pause", "tap Quit", "wait 0.2");
+		Assert.Equal("MainMenu", Application.loadedLevelName);
 	}
 
 	[Fact]

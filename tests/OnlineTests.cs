@@ -124,6 +124,44 @@ public class OnlineTests : IDisposable {
 	}
 
 	[Fact]
+	public void AnOpponentWhoPlayedAllBallsOffersARematch() {
+		var fileA = Play.Player("device-rematch-a", service);
+		var a = Id;
+		Play.Do("tap RandomDuel", "wait 0.3");
+		var duel = Play.Social.currentDuel.id;
+		var bob = Name("B");
+		Play.Player("device-rematch-b", service, bob);
+		var b = Id;
+		Play.Do("tap RandomDuel", "wait 0.3");
+		PlayAllBalls(5);
+		Play.Open(fileA, service);
+		Assert.Contains("gui label '" + bob + " has played all balls: 0 hits.'", Play.Do("look"));
+		Play.Social.duelCache[duel] = Play.Social.currentDuel ?? new Duel();
+		Play.Do("tap Rematch", "wait 0.3");
+		Assert.Null(Play.Social.duelCache[duel]);
+		Assert.Equal(b, Play.Social.currentDuel.player2);
+		Assert.Contains(Play.Social.currentDuel.id, Play.Social.player.duels);
+	}
+
+	[Fact]
+	public void ServiceErrorsReachTheCallers() {
+		Play.Player("device-errors", service);
+		var client = Singelton<ServiceClient>.Instance;
+		var codes = new System.Collections.Generic.List<int?>();
+		client.DuelInfo("unknown", result => codes.Add(result.errorCode));
+		client.PlayerInfo("unknown", result => codes.Add(result.errorCode));
+		Play.Social.player.duels.Add("gone");
+		Play.Social.RequestDuelInfo("gone", null);
+		Play.Do("wait 0.1");
+		client.serviceUrl = "http://127.0.0.1:9/";
+		client.UpdateDuel(new Duel(), null, result => codes.Add(result.errorCode));
+		Play.Do("wait 0.1");
+		Assert.Equal(new int?[] { Constants.ERROR_CODE_DUEL_NOT_FOUND, Constants.ERROR_CODE_PLAYER_NOT_FOUND, Constants.ERROR_CODE_REQUEST_FAILED }, codes);
+		Assert.DoesNotContain("gone", Play.Social.player.duels);
+		Assert.False(client.online);
+	}
+
+	[Fact]
 	public void EditNameChecksTheNameAsItIsTyped() {
 		var taken = Name("T");
 		Play.Player("device-name-a", service, taken);
@@ -149,10 +187,12 @@ public class OnlineTests : IDisposable {
 		images.Prefixes.Add(url.Replace("avatar.png", ""));
 		images.Start();
 		Task.Run(() => {
-			var context = images.GetContext();
-			var png = new byte[] { 137, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 32, 0, 0, 0, 32, 8, 6, 0, 0, 0 };
-			context.Response.OutputStream.Write(png, 0, png.Length);
-			context.Response.Close();
+			while (images.IsListening) {
+				var context = images.GetContext();
+				var png = new byte[] { 137, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 32, 0, 0, 0, 32, 8, 6, 0, 0, 0 };
+				context.Response.OutputStream.Write(png, 0, png.Length);
+				context.Response.Close();
+			}
 		});
 		Play.Player("device-avatar", service);
 		var player = new Player { avatarUrl = url };
@@ -160,6 +200,9 @@ public class OnlineTests : IDisposable {
 		Assert.Same(placeholder, Play.Social.GetAvatar(player));
 		Play.Do("wait 0.1");
 		var avatar = (Texture2D) Play.Social.GetAvatar(player);
+		Assert.Null(DownloadManager.CachedTexture(url + "?cached"));
+		Play.Do("wait 0.1");
+		Assert.Equal(32, DownloadManager.CachedTexture(url + "?cached").width);
 		images.Stop();
 		Assert.Equal(32, avatar.width);
 		Assert.True(avatar.GetPixel(0, 0).a == 0 && avatar.GetPixel(16, 16).a == 1);
