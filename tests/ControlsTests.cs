@@ -34,7 +34,7 @@ public class ControlsTests {
 			button = Add<UIButton>("Control", panel.transform);
 			button.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(2, 2);
 			button.gameObject.AddComponent<SpriteRenderer>();
-			button.pushColor = Color.red;
+			button.pushColor = new Color(1, 0, 0);
 			button.disabledColor = Color.gray;
 			button.pushScale = 0.5f;
 			var toggle = button.gameObject.AddComponent<UIToggleAction>();
@@ -49,7 +49,7 @@ public class ControlsTests {
 		var probe = button.GetComponent<Probe>();
 		Play.Do("wait 0.1", "press Control", "wait 0.1");
 		Assert.Equal(UIInteractionState.Pushed, control.state);
-		Assert.Equal(Color.red, button.spriteRenderer.color);
+		Assert.Equal(new Color(1, 0, 0), button.spriteRenderer.color);
 		Assert.Equal(0.5f, button.transform.localScale.x);
 		Play.Do("move 522 384", "release");
 		Assert.Equal(new[] { "drag 10", "toggle" }, probe.messages);

@@ -7,15 +7,11 @@ namespace UnityEngine {
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 		public static Vector2 zero => new(0, 0);
 		public static Vector2 one => new(1, 1);
-		public static Vector2 up => new(0, 1);
-		public static Vector2 right => new(1, 0);
 		public float sqrMagnitude => x * x + y * y;
 		public float magnitude => MathF.Sqrt(x * x + y * y);
 		public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
 		public static Vector2 Scale(Vector2 a, Vector2 b) => new(a.x * b.x, a.y * b.y);
 		public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-		public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
-		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => a + (b - a) * Mathf.Clamp01(t);
 		public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new(a.x - b.x, a.y - b.y);
 		public static Vector2 operator -(Vector2 a) => new(-a.x, -a.y);
@@ -38,11 +34,8 @@ namespace UnityEngine {
 		public static Vector3 zero => new(0, 0, 0);
 		public static Vector3 one => new(1, 1, 1);
 		public static Vector3 up => new(0, 1, 0);
-		public static Vector3 down => new(0, -1, 0);
 		public static Vector3 right => new(1, 0, 0);
-		public static Vector3 left => new(-1, 0, 0);
 		public static Vector3 forward => new(0, 0, 1);
-		public static Vector3 back => new(0, 0, -1);
 		public float this[int i] {
 			get => i == 0 ? x : i == 1 ? y : i == 2 ? z : throw new IndexOutOfRangeException("Invalid Vector3 index!");
 			set { if (i == 0) x = value; else if (i == 1) y = value; else if (i == 2) z = value; else throw new IndexOutOfRangeException("Invalid Vector3 index!"); }
@@ -50,7 +43,6 @@ namespace UnityEngine {
 		public float sqrMagnitude => x * x + y * y + z * z;
 		public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
 		public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-		public void Normalize() { this = normalized; }
 		public static Vector3 Cross(Vector3 a, Vector3 b) => new(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 		public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 		public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
@@ -62,15 +54,7 @@ namespace UnityEngine {
 		public static Vector3 Scale(Vector3 a, Vector3 b) => new(a.x * b.x, a.y * b.y, a.z * b.z);
 		public static Vector3 Min(Vector3 a, Vector3 b) => new(MathF.Min(a.x, b.x), MathF.Min(a.y, b.y), MathF.Min(a.z, b.z));
 		public static Vector3 Max(Vector3 a, Vector3 b) => new(MathF.Max(a.x, b.x), MathF.Max(a.y, b.y), MathF.Max(a.z, b.z));
-		public static Vector3 Project(Vector3 v, Vector3 n) { float s = Dot(n, n); return s < Mathf.Epsilon ? zero : n * (Dot(v, n) / s); }
-		public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n) { float s = Dot(n, n); return s < Mathf.Epsilon ? v : v - n * (Dot(v, n) / s); }
-		public static Vector3 Reflect(Vector3 d, Vector3 n) => -2f * Dot(n, d) * n + d;
 		public static Vector3 ClampMagnitude(Vector3 v, float max) => v.sqrMagnitude > max * max ? v.normalized * max : v;
-		public static Vector3 MoveTowards(Vector3 cur, Vector3 target, float maxDelta) {
-			Vector3 d = target - cur;
-			float sq = d.sqrMagnitude;
-			return sq == 0 || (maxDelta >= 0 && sq <= maxDelta * maxDelta) ? target : cur + d / MathF.Sqrt(sq) * maxDelta;
-		}
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
 		public static Vector3 operator -(Vector3 a) => new(-a.x, -a.y, -a.z);
@@ -87,7 +71,6 @@ namespace UnityEngine {
 	public struct Vector4 {
 		public float x, y, z, w;
 		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-		public override string ToString() => FormattableString.Invariant($"({x:F1}, {y:F1}, {z:F1}, {w:F1})");
 	}
 
 	public struct Quaternion {
@@ -122,7 +105,6 @@ namespace UnityEngine {
 			float h = angle * Mathf.Deg2Rad * 0.5f, s = MathF.Sin(h);
 			return new(axis.x * s, axis.y * s, axis.z * s, MathF.Cos(h));
 		}
-		public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards) {
 			Vector3 f = forward.normalized, r = Vector3.Cross(upwards, f);
 			if (f == Vector3.zero) return identity;
@@ -133,7 +115,6 @@ namespace UnityEngine {
 		}
 		public static Quaternion Inverse(Quaternion q) { float n = Dot(q, q); return n < Mathf.Epsilon ? identity : new(-q.x / n, -q.y / n, -q.z / n, q.w / n); }
 		public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-		public static float Angle(Quaternion a, Quaternion b) { float d = MathF.Min(MathF.Abs(Dot(a, b)), 1); return d > 1 - 1e-6f ? 0 : MathF.Acos(d) * 2 * Mathf.Rad2Deg; }
 		public Quaternion normalized { get { float m = MathF.Sqrt(Dot(this, this)); return m < Mathf.Epsilon ? identity : new(x / m, y / m, z / m, w / m); } }
 		public static Quaternion Lerp(Quaternion a, Quaternion b, float t) {
 			t = Mathf.Clamp01(t);
@@ -178,19 +159,8 @@ namespace UnityEngine {
 					r[i, j] = a[i, 0] * b[0, j] + a[i, 1] * b[1, j] + a[i, 2] * b[2, j] + a[i, 3] * b[3, j];
 			return r;
 		}
-		public Vector3 MultiplyPoint(Vector3 p) => MultiplyPoint3x4(p) / (m30 * p.x + m31 * p.y + m32 * p.z + m33);
-		public Vector3 MultiplyPoint3x4(Vector3 p) => MultiplyVector(p) + new Vector3(m03, m13, m23);
-		public Vector3 MultiplyVector(Vector3 v) => new(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
 		public static Matrix4x4 Translate(Vector3 v) => new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1, m03 = v.x, m13 = v.y, m23 = v.z };
 		public static Matrix4x4 Scale(Vector3 v) => new Matrix4x4 { m00 = v.x, m11 = v.y, m22 = v.z, m33 = 1 };
-		public static Matrix4x4 TRS(Vector3 p, Quaternion q, Vector3 s) {
-			float x = q.x, y = q.y, z = q.z, w = q.w;
-			return new Matrix4x4 {
-				m00 = (1 - 2 * (y * y + z * z)) * s.x, m01 = 2 * (x * y - w * z) * s.y, m02 = 2 * (x * z + w * y) * s.z, m03 = p.x,
-				m10 = 2 * (x * y + w * z) * s.x, m11 = (1 - 2 * (x * x + z * z)) * s.y, m12 = 2 * (y * z - w * x) * s.z, m13 = p.y,
-				m20 = 2 * (x * z - w * y) * s.x, m21 = 2 * (y * z + w * x) * s.y, m22 = (1 - 2 * (x * x + y * y)) * s.z, m23 = p.z, m33 = 1
-			};
-		}
 		public static bool operator ==(Matrix4x4 a, Matrix4x4 b) {
 			for (int c = 0; c < 4; c++) {
 				float s = 0;
@@ -215,16 +185,9 @@ namespace UnityEngine {
 		public static Color white => new(1, 1, 1);
 		public static Color black => new(0, 0, 0);
 		public static Color gray => new(0.5f, 0.5f, 0.5f);
-		public static Color grey => gray;
-		public static Color red => new(1, 0, 0);
-		public static Color green => new(0, 1, 0);
-		public static Color blue => new(0, 0, 1);
-		public static Color yellow => new(1, 0.92156863f, 0.015686275f);
 		public static Color clear => new(0, 0, 0, 0);
 		public static Color Lerp(Color x, Color y, float t) => x + (y - x) * Mathf.Clamp01(t);
 		public static Color operator *(Color c, float d) => new(c.r * d, c.g * d, c.b * d, c.a * d);
-		public static Color operator *(float d, Color c) => c * d;
-		public static Color operator *(Color x, Color y) => new(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
 		public static Color operator +(Color x, Color y) => new(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
 		public static Color operator -(Color x, Color y) => new(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a);
 		public static bool operator ==(Color x, Color y) { Color d = x - y; return d.r * d.r + d.g * d.g + d.b * d.b + d.a * d.a < 9.99999944E-11f; }
@@ -238,14 +201,12 @@ namespace UnityEngine {
 		public float x, y, width, height;
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 		public Vector2 position { get => new(x, y); set { x = value.x; y = value.y; } }
-		public Vector2 size { get => new(width, height); set { width = value.x; height = value.y; } }
 		public Vector2 center { get => new(x + width / 2, y + height / 2); set { x = value.x - width / 2; y = value.y - height / 2; } }
 		public float xMin => x;
 		public float xMax => x + width;
 		public float yMin => y;
 		public float yMax => y + height;
 		public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
-		public bool Contains(Vector3 p) => Contains(new Vector2(p.x, p.y));
 		public static bool operator ==(Rect a, Rect b) => a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height;
 		public static bool operator !=(Rect a, Rect b) => !(a == b);
 		public override bool Equals(object obj) => obj is Rect o && x.Equals(o.x) && y.Equals(o.y) && width.Equals(o.width) && height.Equals(o.height);
@@ -263,8 +224,6 @@ namespace UnityEngine {
 		public Vector3 max { get => c + e; set => SetMinMax(min, value); }
 		public void SetMinMax(Vector3 min, Vector3 max) { e = (max - min) * 0.5f; c = min + e; }
 		public void Encapsulate(Vector3 p) => SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p));
-		public bool Contains(Vector3 p) { Vector3 lo = min, hi = max; return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z; }
-		public Vector3 ClosestPoint(Vector3 p) => Vector3.Max(min, Vector3.Min(max, p));
 		public override string ToString() => "Center: " + c + ", Extents: " + e;
 	}
 
@@ -281,8 +240,6 @@ namespace UnityEngine {
 		public Vector3 normal;
 		public float distance;
 		public Plane(Vector3 inNormal, Vector3 inPoint) { normal = inNormal.normalized; distance = -Vector3.Dot(normal, inPoint); }
-		public Plane(Vector3 inNormal, float d) { normal = inNormal.normalized; distance = d; }
-		public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(normal, p) + distance;
 		public bool Raycast(Ray ray, out float enter) {
 			float vd = Vector3.Dot(ray.direction, normal);
 			enter = 0;
@@ -294,32 +251,18 @@ namespace UnityEngine {
 	}
 
 	public static class Mathf {
-		public const float PI = MathF.PI, Infinity = float.PositiveInfinity, NegativeInfinity = float.NegativeInfinity;
-		public const float Deg2Rad = MathF.PI / 180, Rad2Deg = 180 / MathF.PI, Epsilon = float.Epsilon;
+		public const float Infinity = float.PositiveInfinity, Deg2Rad = MathF.PI / 180, Rad2Deg = 180 / MathF.PI, Epsilon = float.Epsilon;
 		public static float Sin(float f) => MathF.Sin(f);
 		public static float Cos(float f) => MathF.Cos(f);
 		public static float Tan(float f) => MathF.Tan(f);
-		public static float Asin(float f) => MathF.Asin(f);
-		public static float Acos(float f) => MathF.Acos(f);
-		public static float Atan(float f) => MathF.Atan(f);
-		public static float Atan2(float y, float x) => MathF.Atan2(y, x);
 		public static float Sqrt(float f) => MathF.Sqrt(f);
+		public static float Pow(float f, float p) => MathF.Pow(f, p);
 		public static float Abs(float f) => MathF.Abs(f);
-		public static int Abs(int v) => Math.Abs(v);
 		public static float Min(float a, float b) => a < b ? a : b;
 		public static int Min(int a, int b) => a < b ? a : b;
-		public static float Min(params float[] v) { float m = v.Length > 0 ? v[0] : 0; foreach (float f in v) if (f < m) m = f; return m; }
 		public static float Max(float a, float b) => a > b ? a : b;
 		public static int Max(int a, int b) => a > b ? a : b;
 		public static float Max(params float[] v) { float m = v.Length > 0 ? v[0] : 0; foreach (float f in v) if (f > m) m = f; return m; }
-		public static float Pow(float f, float p) => MathF.Pow(f, p);
-		public static float Exp(float p) => MathF.Exp(p);
-		public static float Log(float f) => MathF.Log(f);
-		public static float Log(float f, float p) => MathF.Log(f, p);
-		public static float Floor(float f) => MathF.Floor(f);
-		public static float Ceil(float f) => MathF.Ceiling(f);
-		public static float Round(float f) => MathF.Round(f);
-		public static int FloorToInt(float f) => (int)MathF.Floor(f);
 		public static int CeilToInt(float f) => (int)MathF.Ceiling(f);
 		public static int RoundToInt(float f) => (int)MathF.Round(f);
 		public static float Sign(float f) => f >= 0 ? 1f : -1f;
@@ -327,12 +270,7 @@ namespace UnityEngine {
 		public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
 		public static float Clamp01(float v) => v < 0 ? 0 : v > 1 ? 1 : v;
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-		public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-		public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0;
 		public static bool Approximately(float a, float b) => MathF.Abs(b - a) < MathF.Max(1e-6f * MathF.Max(MathF.Abs(a), MathF.Abs(b)), Epsilon * 8);
-		public static float Repeat(float t, float length) => Clamp(t - MathF.Floor(t / length) * length, 0, length);
-		public static float PingPong(float t, float length) => length - MathF.Abs(Repeat(t, length * 2) - length);
-		public static float MoveTowards(float cur, float target, float maxDelta) => MathF.Abs(target - cur) <= maxDelta ? target : cur + Sign(target - cur) * maxDelta;
 	}
 
 	public static class Random {
@@ -340,7 +278,5 @@ namespace UnityEngine {
 		public static float value => rng.Next(16777217) / 16777216f;
 		public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
 		public static float Range(float min, float max) => min + (max - min) * value;
-		public static Vector3 insideUnitSphere { get { Vector3 v; do v = new(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1); return v; } }
-		public static Vector3 onUnitSphere { get { Vector3 v; do v = insideUnitSphere; while (v.sqrMagnitude < 1e-4f); return v.normalized; } }
 	}
 }
