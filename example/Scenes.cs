@@ -200,7 +200,7 @@ public static class Scenes {
 		return box;
 	}
 
-	public static void Level(int level) {
+	public static GameController Level(int level) {
 		var goals = level > 0 ? LevelGoals[level - 1] : LevelGoals[0];
 		var game = Make("Game");
 		var controller = game.AddComponent<GameController>();
@@ -288,6 +288,7 @@ public static class Scenes {
 		flag.gameObject.AddComponent(typeof(GameController).Assembly.GetType("AnimateTiledTexture"));
 
 		Hud(level);
+		return controller;
 	}
 
 	static void Hud(int level) {
@@ -345,10 +346,9 @@ public static class Scenes {
 	}
 
 	public static void Duel() {
-		Level(0);
-		var game = GameObject.FindObjectsOfType<GameController>().Last().gameObject;
-		var duel = game.AddComponent<DuelController>();
-		duel.replayController = GameObject.FindObjectsOfType<ReplayController>().Last();
+		var game = Level(0);
+		var duel = game.gameObject.AddComponent<DuelController>();
+		duel.replayController = game.replay;
 		duel.infoTextController = GameObject.FindObjectsOfType<InfoTextController>().Last();
 		var ui = Make("DuelUI");
 		ui.layer = UI;

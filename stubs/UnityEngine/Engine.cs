@@ -19,7 +19,7 @@ namespace UnityEngine {
 		internal static readonly List<Object> destroyQueue = new List<Object>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<KeyValuePair<string, Action>> levels = new List<KeyValuePair<string, Action>>();
-		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		internal static bool loading;
 		internal static int pendingLevel = -1;
 		static float fixedAccumulator;
@@ -94,7 +94,7 @@ namespace UnityEngine {
 		}
 
 		static MethodInfo Find(Type type, string name) {
-			var key = type.FullName + "." + name;
+			var key = (type, name);
 			if (!methods.TryGetValue(key, out var found)) {
 				for (var t = type; t != null && found == null; t = t.BaseType)
 					found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
