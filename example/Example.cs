@@ -30,13 +30,16 @@ public static class Example {
 		if (server != null) server.Stop();
 	}
 
-	// Starts the game afresh: without a service URL the service stand-in runs in-process.
+	// Starts the game afresh: without a service URL the service stand-in runs in-process and keeps its
+	// state in a file named after the prefs file (prefs.json: prefs.service.json).
 	public static void Start(string serviceUrl, string prefs) {
 		Engine.Reset();
 		PlayerPrefs.path = prefs;
+		if (server != null) server.Stop();
+		server = null;
 		if (serviceUrl == null) {
-			server = server ?? new GameServer();
-			serviceUrl = server.Url ?? server.Start();
+			server = new GameServer(System.IO.Path.ChangeExtension(prefs, ".service" + System.IO.Path.GetExtension(prefs)));
+			serviceUrl = server.Start();
 		}
 		Engine.AddLevel("MainMenu", Scenes.MainMenu);
 		Engine.AddLevel("Duel", Scenes.Duel);
@@ -46,6 +49,7 @@ public static class Example {
 		}
 		Singelton<ServiceClient>.Instance.serviceUrl = serviceUrl;
 		Application.LoadLevel(0);
+		Engine.Step();
 		Engine.Step();
 	}
 

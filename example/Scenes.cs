@@ -316,6 +316,7 @@ public static class Scenes {
 		replay.AddComponent<UIBroadcastAction>().broadcast = "OnReplay";
 		Pin(replay, ScreenLayout.Horizontal.left, 1.4f, ScreenLayout.Vertical.bottom, 0.7f);
 		controller.replayButton = replay.GetComponent<UIButton>();
+		replay.SetActive(false);
 
 		var pauseDialog = Make("PauseDialog", t).AddComponent<UIDialog>();
 		var resume = Button("Resume", pauseDialog.transform, 0, 0.9f, "RESUME");

@@ -17,7 +17,7 @@ public class RecordingController : MonoBehaviour {
 
 	private void LateUpdate () {
 		if (this.recording) {
-			this.time += Time.fixedDeltaTime;
+			this.time += Time.deltaTime;
 			
 			if (this.time >= this.duration) {
 				this.AddDataToRecording ();

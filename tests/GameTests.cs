@@ -113,12 +113,17 @@ public class GameTests {
 	[Fact]
 	public void TheLastShotIsReplayed() {
 		Play.Start();
-		Play.Do("tap Level1", "wait 0.5", "tap Ball", "press 816 192", "wait 0.3", "release", "wait 4.5");
+		Play.Do("tap Level1", "wait 0.5", "tap Ball", "press 816 192", "wait 0.3", "release", "wait 0.3", "key Escape", "wait 5", "tap Resume", "wait 4.5");
 		var camera = Camera.main.transform.position;
 		Play.Do("tap Replay", "wait 0.3");
 		var replay = Play.Find<ReplayController>();
 		Assert.True(replay.IsPlayingReplay() && Ball.rigidbody.isKinematic && Ball.transform.position.z > 1, Ball.transform.position.ToString());
-		Play.Do("wait 4");
+		var farthest = 0f;
+		for (var i = 0; i < 40; i++) {
+			Play.Do("wait 0.1");
+			farthest = Mathf.Max(farthest, Ball.transform.position.z);
+		}
+		Assert.True(farthest > 18.5f, farthest.ToString());
 		Assert.False(replay.IsPlayingReplay() || Ball.rigidbody.isKinematic);
 		Assert.True(Vector3.Distance(Ball.resetBallPosition, Ball.transform.position) < 0.01f);
 		Assert.True(Vector3.Distance(camera, Camera.main.transform.position) < 0.01f);
@@ -192,13 +197,14 @@ public class GameTests {
 		Assert.Contains("analytics: screen Level1", log);
 		var sources = Play.Find<AudioController>().GetComponents<AudioSource>();
 		var first = sources[0].clip;
-		while (!sources[1].isPlaying) Play.Do("wait 0.1");
+		for (var i = 0; i < 600 && !sources[1].isPlaying; i++) Play.Do("wait 0.1");
+		Assert.True(sources[1].isPlaying);
 		Assert.Equal(first, sources[1].clip);
 		Assert.True(sources[0].isPlaying && sources[0].time < 0.2f);
 	}
 
 	[Fact]
-	public void TextsFollowTheSystemLanguage() {
+	public async System.Threading.Tasks.Task TextsFollowTheSystemLanguage() {
 		var start = new ProcessStartInfo("dotnet", "Example.dll --prefs " + Path.GetTempFileName()) { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
 		start.Environment["LANG"] = "de_DE.UTF-8";
 		start.Environment["LC_ALL"] = "de_DE.UTF-8";
@@ -207,10 +213,13 @@ public class GameTests {
 		process.StandardInput.Close();
 		process.ErrorDataReceived += (sender, e) => { };
 		process.BeginErrorReadLine();
-		var output = process.StandardOutput.ReadToEnd();
-		process.WaitForExit();
+		var reading = process.StandardOutput.ReadToEndAsync();
+		var finished = await System.Threading.Tasks.Task.WhenAny(reading, System.Threading.Tasks.Task.Delay(60000)) == reading;
+		if (!finished) process.Kill();
+		Assert.True(finished);
+		var output = await reading;
 		Assert.Contains("text Menu/RandomDuel: Zufallsduell", output);
 		Assert.Contains("text Menu/Avatar/Status: online", output);
-		Assert.Contains("text HUD/Replay: Wiederholung", output);
+		Assert.Contains("text HUD/Hint: Triff für Sterne", output);
 	}
 }

@@ -1,9 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -31,8 +28,6 @@ public class OnlineTests : IDisposable {
 		var saved = File.ReadAllText(prefs);
 		Assert.Contains("\\\"id\\\":\\\"" + Id + "\\\"", saved);
 		Assert.Contains("\\\"pushToken\\\":\\\"gcm-", saved);
-		var avatar = (Texture2D) Play.Find<AvatarController>().avatar;
-		Assert.True(avatar.GetPixel(0, 0).a == 0 && avatar.GetPixel(32, 32).a == 1);
 
 		var id = Id;
 		Singelton<ServiceClient>.Instance.Register("Keeper", null);
@@ -42,6 +37,12 @@ public class OnlineTests : IDisposable {
 		Assert.Contains("Alias: Keeper", Play.Do("look"));
 		Play.Open(prefs, "http://127.0.0.1:9/");
 		Assert.Contains("text Menu/Avatar/Status: offline", Play.Do("look"));
+		Assert.Equal(id, Id);
+
+		prefs = Play.Start();
+		id = Id;
+		Play.Open(prefs, null);
+		Play.Open(prefs, null);
 		Assert.Equal(id, Id);
 	}
 
@@ -172,6 +173,7 @@ public class OnlineTests : IDisposable {
 		Assert.Contains("too short", editor.hint.text);
 		Play.Do("type ice", "wait 0.2");
 		Assert.True(editor.saveButton.uiComponent.Enabled);
+		Assert.Contains("free", editor.hint.text);
 		Play.Do("done", "tap NameField", "type " + taken, "wait 0.2");
 		Assert.False(editor.saveButton.uiComponent.Enabled);
 		Assert.Contains("taken", editor.hint.text);
@@ -179,32 +181,17 @@ public class OnlineTests : IDisposable {
 
 	[Fact]
 	public void AvatarsAreDownloadedAndCutRound() {
-		var port = new TcpListener(IPAddress.Loopback, 0);
-		port.Start();
-		var url = "http://127.0.0.1:" + ((IPEndPoint) port.LocalEndpoint).Port + "/avatar.png";
-		port.Stop();
-		var images = new HttpListener();
-		images.Prefixes.Add(url.Replace("avatar.png", ""));
-		images.Start();
-		Task.Run(() => {
-			while (images.IsListening) {
-				var context = images.GetContext();
-				var png = new byte[] { 137, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 32, 0, 0, 0, 32, 8, 6, 0, 0, 0 };
-				context.Response.OutputStream.Write(png, 0, png.Length);
-				context.Response.Close();
-			}
-		});
 		Play.Player("device-avatar", service);
-		var player = new Player { avatarUrl = url };
-		var placeholder = Play.Social.GetAvatar(null);
-		Assert.Same(placeholder, Play.Social.GetAvatar(player));
+		var url = Play.Social.player.avatarUrl;
+		Assert.Equal(service + "avatars/" + Id + ".png", url);
+		Assert.Equal(64, ((Texture2D) Play.Social.GetAvatar(null)).width);
 		Play.Do("wait 0.1");
-		var avatar = (Texture2D) Play.Social.GetAvatar(player);
+		var avatar = (Texture2D) Play.Find<AvatarController>().avatar;
+		Assert.Same(Play.Social.avatarCache[url], avatar);
+		Assert.Equal(32, avatar.width);
+		Assert.True(avatar.GetPixel(0, 0).a == 0 && avatar.GetPixel(16, 16).a == 1);
 		Assert.Null(DownloadManager.CachedTexture(url + "?cached"));
 		Play.Do("wait 0.1");
 		Assert.Equal(32, DownloadManager.CachedTexture(url + "?cached").width);
-		images.Stop();
-		Assert.Equal(32, avatar.width);
-		Assert.True(avatar.GetPixel(0, 0).a == 0 && avatar.GetPixel(16, 16).a == 1);
 	}
 }

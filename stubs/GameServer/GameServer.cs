@@ -1,5 +1,6 @@
 // Stand-in for the game's online service, written from the calls the game client makes
-// (ServiceClient, SocialController, DuelController). Everything is kept in memory; it listens on loopback only.
+// (ServiceClient, SocialController, DuelController). Everything is kept in memory, and in a file when it is
+// given one; it listens on loopback only and serves each player's avatar, a blank PNG (Avatar.png).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -21,7 +22,7 @@ public class GameServer {
 		"checkPlayerName", "startDuel", "acceptDuel", "resumeDuel", "duelInfo", "updateDuel", "receiveNotification" };
 
 	class Player {
-		public string id, name, avatarUrl = null;
+		public string id, name, avatarUrl;
 		public List<string> friends = new List<string>(), duels = new List<string>();
 	}
 
@@ -43,17 +44,27 @@ public class GameServer {
 		public Failure(int code) { this.code = code; }
 	}
 
+	class State {
+		public Dictionary<string, Player> players = new Dictionary<string, Player>();
+		public Dictionary<string, string> devicePlayers = new Dictionary<string, string>();
+		public List<Duel> duels = new List<Duel>();
+		public Dictionary<string, Queue<Notification>> inboxes = new Dictionary<string, Queue<Notification>>();
+	}
+
 	readonly object sync = new object();
-	readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
-	readonly Dictionary<string, string> devicePlayers = new Dictionary<string, string>();
-	readonly Dictionary<string, Duel> duels = new Dictionary<string, Duel>();
-	readonly List<Duel> duelOrder = new List<Duel>();
-	readonly Dictionary<string, Queue<Notification>> inboxes = new Dictionary<string, Queue<Notification>>();
+	readonly State state = new State();
 	readonly Random random = new Random();
-	int playerCount, duelCount;
+	readonly string file;
 	HttpListener listener;
 
 	public string Url { get; private set; }
+
+	// With a file, the players, devices, duels and queued notifications are read from it and written after each request.
+	public GameServer(string file = null) {
+		this.file = file;
+		if (file != null && File.Exists(file))
+			state = JsonConvert.DeserializeObject<State>(File.ReadAllText(file));
+	}
 
 	public string Start(int port = 0) {
 		if (listener != null)
@@ -72,6 +83,8 @@ public class GameServer {
 			}
 			listener = l;
 			Url = "http://127.0.0.1:" + p + "/";
+			foreach (Player player in state.players.Values)
+				player.avatarUrl = AvatarUrl(player.id);
 			new Thread(() => Listen(l)) { IsBackground = true }.Start();
 			return Url;
 		}
@@ -105,13 +118,22 @@ public class GameServer {
 		}
 	}
 
+	string AvatarUrl(string playerId) {
+		return Url + "avatars/" + playerId + ".png";
+	}
+
 	void Serve(HttpListenerContext context) {
 		try {
-			string text;
+			string text, path = context.Request.Url.AbsolutePath.Trim('/');
 			using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
 				text = reader.ReadToEnd();
-			byte[] data = Encoding.UTF8.GetBytes(Answer(context.Request.Url.AbsolutePath.Trim('/'), text));
-			context.Response.ContentType = "application/json; charset=utf-8";
+			bool avatar;
+			lock (sync)
+				avatar = path.StartsWith("avatars/") && state.players.ContainsKey(Path.GetFileNameWithoutExtension(path));
+			if (path.StartsWith("avatars/") && !avatar)
+				context.Response.StatusCode = 404;
+			byte[] data = avatar ? File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Avatar.png")) : Encoding.UTF8.GetBytes(Answer(path, text));
+			context.Response.ContentType = avatar ? "image/png" : "application/json; charset=utf-8";
 			context.Response.ContentLength64 = data.Length;
 			context.Response.OutputStream.Write(data, 0, data.Length);
 			context.Response.Close();
@@ -135,6 +157,8 @@ public class GameServer {
 			}
 			if (errorCode != null)
 				payload = null;
+			if (file != null)
+				File.WriteAllText(file, JsonConvert.SerializeObject(state));
 			return JsonConvert.SerializeObject(new { errorCode, payload, alert });
 		}
 	}
@@ -180,10 +204,10 @@ public class GameServer {
 		case "duelInfo":
 			return FindDuel(Str(body, "duelId"), caller.id);
 		case "updateDuel":
-			return UpdateDuel(caller, body["duel"] as JObject, Str(body, "playerId"), deviceId);
+			return UpdateDuel(caller, body["duel"] as JObject, Str(body, "playerId"));
 		case "receiveNotification": {
 			Queue<Notification> inbox;
-			return inboxes.TryGetValue(caller.id, out inbox) && inbox.Count > 0 ? inbox.Dequeue() : null;
+			return state.inboxes.TryGetValue(caller.id, out inbox) && inbox.Count > 0 ? inbox.Dequeue() : null;
 		}
 		}
 		throw new Failure(INTERNAL_SERVER_EXCEPTION);
@@ -194,14 +218,15 @@ public class GameServer {
 		string known;
 		if (callerId != null)
 			player = FindPlayer(callerId);
-		else if (deviceId != null && devicePlayers.TryGetValue(deviceId, out known))
-			player = players[known];
+		else if (deviceId != null && state.devicePlayers.TryGetValue(deviceId, out known))
+			player = state.players[known];
 		else {
-			player = new Player { id = "p" + ++playerCount };
-			players[player.id] = player;
+			player = new Player { id = NewId("p") };
+			player.avatarUrl = AvatarUrl(player.id);
+			state.players[player.id] = player;
 		}
 		if (deviceId != null)
-			devicePlayers[deviceId] = player.id;
+			state.devicePlayers[deviceId] = player.id;
 		if (name != null)
 			player.name = name;
 		return player;
@@ -213,10 +238,9 @@ public class GameServer {
 			why = "The name is too short (at least 3 characters).";
 		else if (name.Length > 20)
 			why = "The name is too long (at most 20 characters).";
-		else if (players.Values.Any(p => p.id != callerId && string.Equals(p.name, name, StringComparison.OrdinalIgnoreCase)))
+		else if (state.players.Values.Any(p => p.id != callerId && string.Equals(p.name, name, StringComparison.OrdinalIgnoreCase)))
 			why = "The name \"" + name + "\" is already taken.";
-		if (why != null)
-			alert = new Notification { title = "Player Name", message = why, confirm = "OK" };
+		alert = new Notification { title = "Player Name", message = why ?? "The name \"" + name + "\" is free.", confirm = "OK" };
 		return why == null;
 	}
 
@@ -230,7 +254,7 @@ public class GameServer {
 			Notify(friend.id, DUEL_REQUEST, "Duel Request", NameOf(caller.id) + " challenges you to a duel.", "Accept", "Decline", duel.id, caller.id);
 			return duel;
 		}
-		Duel open = duelOrder.FirstOrDefault(d => d.player2 == null && !d.finished && d.player1 != caller.id);
+		Duel open = state.duels.FirstOrDefault(d => d.player2 == null && !d.finished && d.player1 != caller.id);
 		if (open == null)
 			return NewDuel(caller, deviceId);
 		Join(open, caller, deviceId, true);
@@ -241,10 +265,9 @@ public class GameServer {
 		StringBuilder goals = new StringBuilder();
 		for (int i = 0; i < BALLS; i++)
 			goals.Append(Num(random.NextDouble() * 1.2 - 0.6) + ";" + Num(random.NextDouble() * 1.2 - 0.6) + ";" + Num(0.6 + random.NextDouble() * 0.4) + ";");
-		Duel duel = new Duel { id = "d" + ++duelCount, player1 = player1.id, player1DeviceID = deviceId, goalConfig = goals.ToString(), balls = BALLS,
+		Duel duel = new Duel { id = NewId("d"), player1 = player1.id, player1DeviceID = deviceId, goalConfig = goals.ToString(), balls = BALLS,
 			player1Results = Empty(), player2Results = Empty(), player1Recording = Empty(), player2Recording = Empty() };
-		duels[duel.id] = duel;
-		duelOrder.Add(duel);
+		state.duels.Add(duel);
 		if (!player1.duels.Contains(duel.id))
 			player1.duels.Add(duel.id);
 		return duel;
@@ -258,15 +281,10 @@ public class GameServer {
 			player2.duels.Add(duel.id);
 	}
 
-	Duel UpdateDuel(Player caller, JObject posted, string playerId, string deviceId) {
+	Duel UpdateDuel(Player caller, JObject posted, string playerId) {
 		if (posted == null)
 			throw new Failure(DUEL_NOT_FOUND);
 		Duel duel = FindDuel(Str(posted, "id"), null);
-		if (playerId != null && duel.player2 == null) {
-			string joining = playerId != duel.player1 ? playerId : Str(posted, "player2");
-			if (joining != null && joining != duel.player1)
-				Join(duel, FindPlayer(joining), joining == caller.id ? deviceId : Str(posted, "player2DeviceID"), true);
-		}
 		if (!InDuel(duel, caller.id) || (playerId != null && !InDuel(duel, playerId)))
 			throw new Failure(DUEL_NOT_PERMITTED);
 		if (playerId == null)
@@ -328,21 +346,21 @@ public class GameServer {
 
 	void Notify(string receiver, string type, string title, string message, string confirm, string cancel, string arg0, string arg1) {
 		Queue<Notification> inbox;
-		if (!inboxes.TryGetValue(receiver, out inbox))
-			inboxes[receiver] = inbox = new Queue<Notification>();
+		if (!state.inboxes.TryGetValue(receiver, out inbox))
+			state.inboxes[receiver] = inbox = new Queue<Notification>();
 		inbox.Enqueue(new Notification { type = type, title = title, message = message, confirm = confirm, cancel = cancel, arg0 = arg0, arg1 = arg1 });
 	}
 
 	Player FindPlayer(string playerId) {
 		Player player;
-		if (playerId == null || !players.TryGetValue(playerId, out player))
+		if (playerId == null || !state.players.TryGetValue(playerId, out player))
 			throw new Failure(PLAYER_NOT_FOUND);
 		return player;
 	}
 
 	Duel FindDuel(string duelId, string playerId) {
-		Duel duel;
-		if (duelId == null || !duels.TryGetValue(duelId, out duel))
+		Duel duel = state.duels.FirstOrDefault(d => d.id == duelId);
+		if (duel == null)
 			throw new Failure(DUEL_NOT_FOUND);
 		if (playerId != null && !InDuel(duel, playerId))
 			throw new Failure(DUEL_NOT_PERMITTED);
@@ -351,7 +369,11 @@ public class GameServer {
 
 	string NameOf(string playerId) {
 		Player player;
-		return players.TryGetValue(playerId, out player) && player.name != null ? player.name : "Guest";
+		return state.players.TryGetValue(playerId, out player) && player.name != null ? player.name : "Guest " + playerId;
+	}
+
+	static string NewId(string prefix) {
+		return prefix + Guid.NewGuid().ToString("N");
 	}
 
 	static List<string> Empty() {
@@ -375,7 +397,7 @@ public class GameServer {
 	}
 
 	static void Main(string[] args) {
-		GameServer server = new GameServer();
+		GameServer server = new GameServer(args.Length > 1 ? args[1] : null);
 		Console.WriteLine(server.Start(args.Length > 0 ? int.Parse(args[0]) : 0));
 		ManualResetEvent done = new ManualResetEvent(false);
 		Console.CancelKeyPress += (sender, e) => { e.Cancel = true; done.Set(); };

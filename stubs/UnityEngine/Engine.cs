@@ -413,12 +413,12 @@ namespace UnityEngine {
 		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) {
 			this.url = url;
-			var message = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
-			if (postData != null) message.Content = new ByteArrayContent(postData);
-			foreach (var h in headers ?? new Dictionary<string, string>())
-				if (!message.Headers.TryAddWithoutValidation(h.Key, h.Value) && message.Content != null) message.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
 			request = Task.Run(async () => {
 				try {
+					var message = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+					if (postData != null) message.Content = new ByteArrayContent(postData);
+					foreach (var h in headers ?? new Dictionary<string, string>())
+						if (!message.Headers.TryAddWithoutValidation(h.Key, h.Value) && message.Content != null) message.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
 					var response = await client.SendAsync(message);
 					if (!response.IsSuccessStatusCode) failure = (int) response.StatusCode + " " + response.ReasonPhrase;
 					return await response.Content.ReadAsByteArrayAsync();
