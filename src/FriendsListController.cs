@@ -35,11 +35,17 @@ public class FriendsListController : MonoBehaviour {
 	}
 
 	private void ListWindow (int windowId) {
-		var yOffset = 20;
+		int yOffset = 20;
 
 		foreach (var friendId in this.friends.ToArray ()) {
 			var friend = Singelton<SocialController>.Instance.GetPlayer (friendId);
-			var friendName = friend == null ? Localize.Text ("UNKNOWN") : friend.name != null ? friend.name : Localize.Text ("GUEST");
+			string friendName;
+
+			if (friend != null) {
+				friendName = friend.name != null ? friend.name : Localize.Text ("GUEST");
+			} else {
+				friendName = Localize.Text ("UNKNOWN");
+			}
 
 			if (UnityEngine.GUI.Button (new Rect (10, yOffset, this.rect.width - 20, 30), friendName) && this.selectForDuel) {
 				this.selectedPlayerId = friendId;

@@ -41,7 +41,6 @@ namespace UnityEngine {
 		public static void Step() {
 			Time.frameCount++;
 			Input.BeginFrame();
-			Time.unscaledDeltaTime = frameTime;
 			var delta = frameTime * Time.timeScale;
 			Time.deltaTime = delta;
 			Time.time += delta;
@@ -237,15 +236,14 @@ namespace UnityEngine {
 
 	public static class Time {
 		public static float deltaTime { get; internal set; }
-		public static float unscaledDeltaTime { get; internal set; }
 		public static float time { get; internal set; }
 		public static int frameCount { get; internal set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1;
 	}
 
-	public enum RuntimePlatform { LinuxPlayer, Android, IPhonePlayer }
-	public enum DeviceType { Unknown, Handheld, Console, Desktop }
+	public enum RuntimePlatform { LinuxPlayer }
+	public enum DeviceType { Desktop }
 	public enum SystemLanguage { English, German, Spanish, French, Italian, Dutch, Portuguese, Russian, Polish, Swedish, Danish, Norwegian, Finnish, Turkish, Czech, Greek, Hungarian, Japanese, Korean, Chinese, Unknown }
 
 	public static class Application {
@@ -275,11 +273,9 @@ namespace UnityEngine {
 		public static int height { get; set; } = 768;
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Stationary, Ended }
 	public struct Touch {
-		public int fingerId;
 		public Vector2 position;
-		public Vector2 deltaPosition;
 		public TouchPhase phase;
 	}
 
@@ -318,17 +314,16 @@ namespace UnityEngine {
 		public static bool GetMouseButtonDown(int button) { return button == 0 && down && !wasDown; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && !down && wasDown; }
 		public static bool GetKeyDown(KeyCode key) { return key != KeyCode.None && keys.Contains(key); }
-		public static int touchCount { get { return touches.Length; } }
 		public static Touch[] touches {
 			get {
 				if (!down && !wasDown) return new Touch[0];
 				var phase = !wasDown ? TouchPhase.Began : !down ? TouchPhase.Ended : position != lastPosition ? TouchPhase.Moved : TouchPhase.Stationary;
-				return new[] { new Touch { position = position, deltaPosition = wasDown ? position - lastPosition : Vector2.zero, phase = phase } };
+				return new[] { new Touch { position = position, phase = phase } };
 			}
 		}
 	}
 
-	public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
+	public enum TouchScreenKeyboardType { Default, ASCIICapable }
 
 	public class TouchScreenKeyboard {
 		// The keyboard that the host types into: the last one opened and still active.
@@ -374,10 +369,8 @@ namespace UnityEngine {
 
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
 		public static int GetInt(string key, int defaultValue = 0) { return values.TryGetValue(key, out var v) && !(v is string) ? Convert.ToInt32(v) : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0) { return values.TryGetValue(key, out var v) && !(v is string) ? Convert.ToSingle(v) : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { return values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
 		public static void SetInt(string key, int value) { values[key] = value; }
-		public static void SetFloat(string key, float value) { values[key] = value; }
 		public static void SetString(string key, string value) { values[key] = value; }
 		public static void DeleteKey(string key) { values.Remove(key); }
 		public static void DeleteAll() { values.Clear(); }
@@ -409,10 +402,8 @@ namespace UnityEngine {
 		readonly Task<byte[]> request;
 		string failure;
 
-		public string url { get; private set; }
 		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) {
-			this.url = url;
 			request = Task.Run(async () => {
 				try {
 					var message = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);

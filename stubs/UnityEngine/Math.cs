@@ -9,12 +9,10 @@ namespace UnityEngine {
 		public static Vector2 one => new(1, 1);
 		public float sqrMagnitude => x * x + y * y;
 		public float magnitude => MathF.Sqrt(x * x + y * y);
-		public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
 		public static Vector2 Scale(Vector2 a, Vector2 b) => new(a.x * b.x, a.y * b.y);
 		public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
 		public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new(a.x - b.x, a.y - b.y);
-		public static Vector2 operator -(Vector2 a) => new(-a.x, -a.y);
 		public static Vector2 operator *(Vector2 a, float d) => new(a.x * d, a.y * d);
 		public static Vector2 operator *(float d, Vector2 a) => new(a.x * d, a.y * d);
 		public static Vector2 operator /(Vector2 a, float d) => new(a.x / d, a.y / d);
@@ -70,7 +68,6 @@ namespace UnityEngine {
 
 	public struct Vector4 {
 		public float x, y, z, w;
-		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 	}
 
 	public struct Quaternion {
@@ -87,7 +84,6 @@ namespace UnityEngine {
 				double a = x, b = y, c = z, d = w, n = a * a + b * b + c * c + d * d, s = n < 1e-30 ? 0 : 2.0 / n;
 				return Angles(1 - s * (b * b + c * c), s * (a * b + d * c), 1 - s * (a * a + c * c), s * (a * c - d * b), s * (a * c + d * b), s * (b * c - d * a), 1 - s * (a * a + b * b));
 			}
-			set { this = Euler(value); }
 		}
 		static Vector3 Angles(double m00, double m10, double m11, double m20, double m02, double m12, double m22) {
 			double cx = Math.Sqrt(m10 * m10 + m11 * m11);
@@ -136,8 +132,6 @@ namespace UnityEngine {
 			Vector3 u = new(q.x, q.y, q.z), t = 2 * Vector3.Cross(u, v);
 			return v + q.w * t + Vector3.Cross(u, t);
 		}
-		public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 1 - 1e-6f;
-		public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
 		public override bool Equals(object obj) => obj is Quaternion o && x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z) && w.Equals(o.w);
 		public override int GetHashCode() => HashCode.Combine(x, y, z, w);
 		public override string ToString() => FormattableString.Invariant($"({x:F1}, {y:F1}, {z:F1}, {w:F1})");
@@ -185,13 +179,10 @@ namespace UnityEngine {
 		public static Color white => new(1, 1, 1);
 		public static Color black => new(0, 0, 0);
 		public static Color gray => new(0.5f, 0.5f, 0.5f);
-		public static Color clear => new(0, 0, 0, 0);
 		public static Color Lerp(Color x, Color y, float t) => x + (y - x) * Mathf.Clamp01(t);
 		public static Color operator *(Color c, float d) => new(c.r * d, c.g * d, c.b * d, c.a * d);
 		public static Color operator +(Color x, Color y) => new(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
 		public static Color operator -(Color x, Color y) => new(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a);
-		public static bool operator ==(Color x, Color y) { Color d = x - y; return d.r * d.r + d.g * d.g + d.b * d.b + d.a * d.a < 9.99999944E-11f; }
-		public static bool operator !=(Color x, Color y) => !(x == y);
 		public override bool Equals(object obj) => obj is Color o && r.Equals(o.r) && g.Equals(o.g) && b.Equals(o.b) && a.Equals(o.a);
 		public override int GetHashCode() => HashCode.Combine(r, g, b, a);
 		public override string ToString() => FormattableString.Invariant($"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})");
@@ -201,14 +192,12 @@ namespace UnityEngine {
 		public float x, y, width, height;
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 		public Vector2 position { get => new(x, y); set { x = value.x; y = value.y; } }
-		public Vector2 center { get => new(x + width / 2, y + height / 2); set { x = value.x - width / 2; y = value.y - height / 2; } }
+		public Vector2 center => new(x + width / 2, y + height / 2);
 		public float xMin => x;
 		public float xMax => x + width;
 		public float yMin => y;
 		public float yMax => y + height;
 		public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
-		public static bool operator ==(Rect a, Rect b) => a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height;
-		public static bool operator !=(Rect a, Rect b) => !(a == b);
 		public override bool Equals(object obj) => obj is Rect o && x.Equals(o.x) && y.Equals(o.y) && width.Equals(o.width) && height.Equals(o.height);
 		public override int GetHashCode() => HashCode.Combine(x, y, width, height);
 		public override string ToString() => FormattableString.Invariant($"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})");
@@ -217,23 +206,20 @@ namespace UnityEngine {
 	public struct Bounds {
 		Vector3 c, e;
 		public Bounds(Vector3 center, Vector3 size) { c = center; e = size * 0.5f; }
-		public Vector3 center { get => c; set => c = value; }
-		public Vector3 size { get => e * 2; set => e = value * 0.5f; }
-		public Vector3 extents { get => e; set => e = value; }
-		public Vector3 min { get => c - e; set => SetMinMax(value, max); }
-		public Vector3 max { get => c + e; set => SetMinMax(min, value); }
+		public Vector3 center => c;
+		public Vector3 extents => e;
+		public Vector3 min => c - e;
+		public Vector3 max => c + e;
 		public void SetMinMax(Vector3 min, Vector3 max) { e = (max - min) * 0.5f; c = min + e; }
 		public void Encapsulate(Vector3 p) => SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p));
-		public override string ToString() => "Center: " + c + ", Extents: " + e;
 	}
 
 	public struct Ray {
 		Vector3 o, d;
 		public Ray(Vector3 origin, Vector3 direction) { o = origin; d = direction.normalized; }
-		public Vector3 origin { get => o; set => o = value; }
-		public Vector3 direction { get => d; set => d = value.normalized; }
+		public Vector3 origin => o;
+		public Vector3 direction => d;
 		public Vector3 GetPoint(float distance) => o + d * distance;
-		public override string ToString() => "Origin: " + o + ", Dir: " + d;
 	}
 
 	public struct Plane {
@@ -247,7 +233,6 @@ namespace UnityEngine {
 			enter = (-Vector3.Dot(ray.origin, normal) - distance) / vd;
 			return enter > 0;
 		}
-		public override string ToString() => FormattableString.Invariant($"(normal:{normal}, distance:{distance:F1})");
 	}
 
 	public static class Mathf {

@@ -60,7 +60,6 @@ namespace UnityEngine {
 		public int layer { get; set; }
 		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
-		public GameObject gameObject { get { return this; } }
 
 		public GameObject(string name = "New Game Object", params Type[] types) {
 			this.name = name;
@@ -128,7 +127,6 @@ namespace UnityEngine {
 			foreach (var c in components.OfType<MonoBehaviour>().ToList()) if (!c.destroyed) received |= Engine.Call(c, method, value);
 			return received;
 		}
-		public bool CompareTag(string t) { return tag == t; }
 	}
 
 	public class Component : Object {
@@ -146,7 +144,6 @@ namespace UnityEngine {
 		public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
 		public void SendMessage(string method, SendMessageOptions options) { gameObject.SendMessage(method, null, options); }
 		public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.SendMessage(method, value, options); }
-		public void BroadcastMessage(string method, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.BroadcastMessage(method, parameter, options); }
 	}
 
 	public class Behaviour : Component {
@@ -160,13 +157,11 @@ namespace UnityEngine {
 				if (gameObject.activeInHierarchy && awake) Engine.SetEnabled(this, value);
 			}
 		}
-		public bool isActiveAndEnabled { get { return isEnabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour {
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 		public static void print(object message) { Debug.Log(message); }
 	}
 
@@ -208,7 +203,6 @@ namespace UnityEngine {
 		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
-		public Transform Find(string childName) { return children.FirstOrDefault(c => c.name == childName); }
 
 		public Vector3 position {
 			get { return parentTransform == null ? localPosition : parentTransform.TransformPoint(localPosition); }
@@ -219,11 +213,8 @@ namespace UnityEngine {
 			set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Vector3 TransformPoint(Vector3 p) {
 			var local = localPosition + localRotation * Vector3.Scale(localScale, p);

@@ -15,7 +15,6 @@ namespace UnityEngine {
 		public float mass = 1;
 		public bool useGravity = true;
 		public bool isKinematic;
-		public float drag;
 		public float angularDrag = 0.05f;
 		public float maxAngularVelocity = 7;
 
@@ -33,7 +32,6 @@ namespace UnityEngine {
 			linear += (force / mass + (useGravity ? Physics.gravity : Vector3.zero)) * dt;
 			angular += torque / (0.4f * mass * r * r) * dt;
 			force = torque = Vector3.zero;
-			linear *= Mathf.Clamp01(1 - drag * dt);
 			angular = Vector3.ClampMagnitude(angular * Mathf.Clamp01(1 - angularDrag * dt), maxAngularVelocity);
 			var steps = Mathf.Max(1, Mathf.CeilToInt(linear.magnitude * dt / (0.25f * r)));
 			var h = dt / steps;
@@ -56,8 +54,8 @@ namespace UnityEngine {
 					}
 					resting |= normal.y > 0.7f;
 					if (touched.Add(c) && !touching.Contains(c)) {
-						c.gameObject.SendMessage("OnCollisionEnter", new Collision(sphere, this, before), SendMessageOptions.DontRequireReceiver);
-						gameObject.SendMessage("OnCollisionEnter", new Collision(c, c.attachedRigidbody, before), SendMessageOptions.DontRequireReceiver);
+						c.gameObject.SendMessage("OnCollisionEnter", new Collision(sphere, before), SendMessageOptions.DontRequireReceiver);
+						gameObject.SendMessage("OnCollisionEnter", new Collision(c, before), SendMessageOptions.DontRequireReceiver);
 					}
 				}
 				foreach (var t in colliders) {
@@ -79,24 +77,19 @@ namespace UnityEngine {
 
 	public class Collision {
 		public Collider collider { get; private set; }
-		public Rigidbody rigidbody { get; private set; }
 		public Vector3 relativeVelocity { get; private set; }
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
-		internal Collision(Collider collider, Rigidbody rigidbody, Vector3 relativeVelocity) {
+		internal Collision(Collider collider, Vector3 relativeVelocity) {
 			this.collider = collider;
-			this.rigidbody = rigidbody;
 			this.relativeVelocity = relativeVelocity;
 		}
 	}
 
 	public struct RaycastHit {
 		public Vector3 point { get; internal set; }
-		public Vector3 normal { get; internal set; }
 		public float distance { get; internal set; }
 		public Collider collider { get; internal set; }
 		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public abstract class Collider : Component {
@@ -107,7 +100,7 @@ namespace UnityEngine {
 		// How deep a sphere reaches into this collider (negative: how far apart) and the direction
 		// that pushes it out.
 		internal abstract bool Contact(Vector3 center, float radius, out Vector3 normal, out float depth);
-		internal abstract bool Raycast(Ray ray, out float distance, out Vector3 normal);
+		internal abstract bool Raycast(Ray ray, out float distance);
 	}
 
 	public class SphereCollider : Collider {
@@ -121,7 +114,7 @@ namespace UnityEngine {
 			depth = worldRadius + r - d.magnitude;
 			return true;
 		}
-		internal override bool Raycast(Ray ray, out float distance, out Vector3 normal) {
+		internal override bool Raycast(Ray ray, out float distance) {
 			var c = transform.TransformPoint(center);
 			var R = worldRadius;
 			var m = ray.origin - c;
@@ -129,7 +122,6 @@ namespace UnityEngine {
 			var disc = b * b - (m.sqrMagnitude - R * R);
 			distance = disc < 0 ? -1 : -b - Mathf.Sqrt(disc);
 			if (distance < 0 && disc >= 0 && m.sqrMagnitude < R * R) distance = 0;
-			normal = (ray.GetPoint(distance) - c).normalized;
 			return distance >= 0;
 		}
 	}
@@ -161,24 +153,21 @@ namespace UnityEngine {
 			depth = r + least;
 			return true;
 		}
-		internal override bool Raycast(Ray ray, out float distance, out Vector3 normal) {
+		internal override bool Raycast(Ray ray, out float distance) {
 			var o = transform.InverseTransformPoint(ray.origin) - center;
 			var d = transform.InverseTransformPoint(ray.origin + ray.direction) - center - o;
 			var half = size * 0.5f;
 			float near = float.MinValue, far = float.MaxValue;
-			var face = Vector3.zero;
-			normal = Vector3.zero;
 			for (var i = 0; i < 3; i++) {
 				if (Mathf.Abs(d[i]) < 1e-8f) {
 					if (Mathf.Abs(o[i]) > half[i]) { distance = -1; return false; }
 					continue;
 				}
 				float t1 = (-half[i] - o[i]) / d[i], t2 = (half[i] - o[i]) / d[i];
-				if (Mathf.Min(t1, t2) > near) { near = Mathf.Min(t1, t2); face = Vector3.zero; face[i] = -Mathf.Sign(d[i]); }
+				near = Mathf.Max(near, Mathf.Min(t1, t2));
 				far = Mathf.Min(far, Mathf.Max(t1, t2));
 			}
 			distance = Mathf.Max(near, 0);
-			normal = transform.TransformDirection(face).normalized;
 			return near <= far && far >= 0;
 		}
 	}
@@ -205,9 +194,8 @@ namespace UnityEngine {
 			return depth > float.MinValue;
 		}
 
-		internal override bool Raycast(Ray ray, out float distance, out Vector3 normal) {
+		internal override bool Raycast(Ray ray, out float distance) {
 			distance = float.MaxValue;
-			normal = Vector3.zero;
 			foreach (var tri in Triangles()) {
 				Vector3 e1 = tri[1] - tri[0], e2 = tri[2] - tri[0], p = Vector3.Cross(ray.direction, e2);
 				var det = Vector3.Dot(e1, p);
@@ -219,8 +207,6 @@ namespace UnityEngine {
 				var t = Vector3.Dot(e2, q) / det;
 				if (u < 0 || v < 0 || u + v > 1 || t < 0 || t >= distance) continue;
 				distance = t;
-				normal = Vector3.Cross(e1, e2).normalized;
-				if (Vector3.Dot(normal, ray.direction) > 0) normal = -normal;
 			}
 			return distance < float.MaxValue;
 		}
@@ -265,8 +251,8 @@ namespace UnityEngine {
 		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = Mathf.Infinity) {
 			hit = new RaycastHit { distance = float.MaxValue };
 			foreach (var c in Colliders()) {
-				if (c.Raycast(ray, out var distance, out var normal) && distance <= maxDistance && distance < hit.distance)
-					hit = new RaycastHit { collider = c, distance = distance, normal = normal, point = ray.GetPoint(distance) };
+				if (c.Raycast(ray, out var distance) && distance <= maxDistance && distance < hit.distance)
+					hit = new RaycastHit { collider = c, distance = distance, point = ray.GetPoint(distance) };
 			}
 			return hit.collider != null;
 		}

@@ -11,7 +11,6 @@ namespace UnityEngine {
 		public bool orthographic;
 		public float orthographicSize = 5;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000;
 		public float aspect { get { return (float) Screen.width / Screen.height; } }
 
 		public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera"); } }
@@ -74,7 +73,7 @@ namespace UnityEngine {
 		public Vector2 GetTextureOffset(string property) { return offsets.TryGetValue(property, out var v) ? v : Vector2.zero; }
 	}
 
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGBA32 = 4 }
 
 	public class Texture : Object {
 		public virtual int width { get; protected set; }
@@ -109,7 +108,6 @@ namespace UnityEngine {
 	public class Sprite : Object {
 		public Texture2D texture { get; private set; }
 		public Rect textureRect { get; private set; }
-		public Rect rect { get { return textureRect; } }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, textureRect = rect, name = texture.name }; }
 	}
 
