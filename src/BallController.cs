@@ -55,7 +55,7 @@ public class BallController : Singelton<BallController> {
 
 		result = ShootResult.Undetermined;
 		transform.position = resetBallPosition;
-		transform.eulerAngles = Vector3.zero;
+		transform.eulerAngles = resetBallEulerAngles;
 		rigidbody.velocity = Vector3.zero;
 		rigidbody.angularVelocity = Vector3.zero;
 		

@@ -22,7 +22,7 @@ using UnityEngine;
 		print(textureCount+" materials");
 		MeshRenderer[] boardRenderers = GetComponentsInChildren<MeshRenderer>();
 		for (int i=0; i<boardRenderers.Length; i++) {
-			boardRenderers[i].material = boardMaterials[Random.Range(0,textureCount)];
+			boardRenderers[i].material = boardMaterials[Random.Range(0,boardMaterials.Length)];
 		}
 	}
 	

@@ -76,7 +76,7 @@ public class DragRotationCameraController : MonoBehaviour {
 			lastScreenPoint = screenPoint;
 		}
 
-		if (Input.GetMouseButtonUp (0) && dragging) {
+		if (Input.GetMouseButtonUp (0)) {
 			dragging = false;
 			readyForDragging = false;
 		}

@@ -60,6 +60,7 @@ public class GameController : Singelton<GameController> {
 	}
 	
 	private float resetCountDown = 0;
+	private int chargeFrame;
 	
 	public BallController.ShootResult lastResult {
 		get;
@@ -232,7 +233,11 @@ public class GameController : Singelton<GameController> {
 					Toolkit.PlayAudioClip(chargeClip, audio, false);
 				}
 				phase = ShootPhase.Shooting;
-				BallController.Instance.force += 280 * Time.deltaTime;
+				// OnGUI runs for several events a frame: the force grows once a frame
+				if (chargeFrame != Time.frameCount) {
+					chargeFrame = Time.frameCount;
+					BallController.Instance.force += 280 * Time.deltaTime;
+				}
 				if (BallController.Instance.force > 750) {
 					BallController.Instance.force = 750;
 					Shoot();
@@ -240,6 +245,7 @@ public class GameController : Singelton<GameController> {
 			} else if (phase == ShootPhase.Shooting && buttonRect.Contains(mousePos) && Input.GetMouseButtonUp(0)) {
 				Shoot();
 			} else {
+				Toolkit.StopAudioClip(audio, chargeClip);
 				phase = ShootPhase.Aiming;
 				BallController.Instance.force = 200;
 			}

@@ -33,6 +33,7 @@ public class GoalVariationController : MonoBehaviour {
 		var config = goalConfigs[index%goalConfigs.Length];
 		Mesh mesh;
 		mesh = GoalWallMeshFactory.CreateSingleHoleMesh(template, config.hole, config.radius);
+		if (wall.GetComponent<MeshFilter>().sharedMesh != template) Destroy(wall.GetComponent<MeshFilter>().sharedMesh);
 		wall.GetComponent<MeshFilter>().sharedMesh = mesh;
 		wall.GetComponent<MeshCollider>().sharedMesh = wall.GetComponent<MeshFilter>().sharedMesh;
 		

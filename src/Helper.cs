@@ -28,10 +28,10 @@ public static class Helper {
     if (hash == lastAlertHash)
       return;
 
-    lastAlertHash = hash;
-
     if (alertButtonActionStacḱ.Count >= MAX_ALERTS)
       return;
+
+    lastAlertHash = hash;
 
     Debug.Log("Alert: " + title + "; " + message + "; " + confirmButton + "; " + cancelButton);
     

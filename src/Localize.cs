@@ -239,6 +239,12 @@ public static class Localize
 	
 	private static void RebuildActiveDatabase()
 	{
+		// before the first lookup there is nothing to rebuild: loading applies the language set
+		if (allLocalizedData == null)
+		{
+			return;
+		}
+
 		if (language == SystemLanguage.Unknown)
 		{
 			language = DetectLanguage();

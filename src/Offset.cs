@@ -7,4 +7,8 @@ public class Offset : MonoBehaviour {
   void OnEnable() {
     transform.position += offset;
   }
+
+  void OnDisable() {
+    transform.position -= offset;
+  }
 }

@@ -54,7 +54,7 @@ public class Pulser : MonoBehaviour
         }
 
         var f = 1f;
-        if (smooth)
+        if (smooth && pulsing)
         {
             // Eases in quadratically: halfway through a 0.5 s on phase, f = (0.25 / 0.5)^2 = 0.25.
             // The Lerp calls below clamp f to 1 if the timer overshoots.

@@ -50,7 +50,7 @@ public class SmoothFollow : MonoBehaviour {
 
 	public Vector3 GetHorizontalTargetVectorNormalized() {
 		Vector3 horizonalTargetVector = GetTargetVector ();
-		horizonalTargetVector.y = transform.position.y;
+		horizonalTargetVector.y = 0f;
 		return horizonalTargetVector.normalized;
 	}
 

@@ -6,7 +6,7 @@ public class UIBroadcastAction : UIAction {
 
 	void OnAction ()
 	{
-		Toolkit.BroadcastAll(broadcast,null);
+		Toolkit.BroadcastAll(broadcast,parameter);
 	}
 	
 }

@@ -26,7 +26,7 @@ public class UIButton : MonoBehaviour {
 		if(spriteRenderer) {
 			defaultColor = spriteRenderer.color;
 		}
-		defaultScale = transform.localScale.x;
+		buttonScale = defaultScale = transform.localScale.x;
 	}
 	
 	void Update() {

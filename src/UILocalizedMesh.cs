@@ -18,9 +18,11 @@ public class UILocalizedMesh : MonoBehaviour {
 	
 	void Start() {
 		ApplyLocalizedMesh(Localize.Language);
-		Localize.LanguageSwitchEvent += delegate(SystemLanguage language) 	{
-			ApplyLocalizedMesh(language);
-		};
+		Localize.LanguageSwitchEvent += ApplyLocalizedMesh;
+	}
+
+	void OnDestroy() {
+		Localize.LanguageSwitchEvent -= ApplyLocalizedMesh;
 	}
 	
 	public void ApplyLocalizedMesh(SystemLanguage language) {

@@ -13,10 +13,16 @@ public class UILocalizedText : MonoBehaviour {
 			return GetComponent<TextMesh>();
 		}
 	}
+	System.Action<SystemLanguage> languageSwitchHandler;
 	void Start() {
-		Localize.LanguageSwitchEvent += delegate(SystemLanguage language) 	{
+		languageSwitchHandler = delegate(SystemLanguage language) 	{
 			ApplyLocalizedText();
 		};
+		Localize.LanguageSwitchEvent += languageSwitchHandler;
+	}
+
+	void OnDestroy() {
+		Localize.LanguageSwitchEvent -= languageSwitchHandler;
 	}
 	
 	void Update() {

@@ -37,6 +37,7 @@ public class ControlsTests {
 			button.pushColor = new Color(1, 0, 0);
 			button.disabledColor = Color.gray;
 			button.pushScale = 0.5f;
+			button.transform.localScale = new Vector3(2, 2, 1);
 			var toggle = button.gameObject.AddComponent<UIToggleAction>();
 			toggle.toggleStateOn = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
 			toggle.toggleStateOff = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
@@ -47,7 +48,9 @@ public class ControlsTests {
 		});
 		var control = button.uiComponent;
 		var probe = button.GetComponent<Probe>();
-		Play.Do("wait 0.1", "press Control", "wait 0.1");
+		Play.Do("wait 0.1");
+		Assert.Equal(2, button.transform.localScale.x);
+		Play.Do("press Control", "wait 0.1");
 		Assert.Equal(UIInteractionState.Pushed, control.state);
 		Assert.Equal(new Color(1, 0, 0), button.spriteRenderer.color);
 		Assert.Equal(0.5f, button.transform.localScale.x);
@@ -136,6 +139,10 @@ public class ControlsTests {
 			states.Add(pulser.on);
 		}
 		Assert.Equal(2, states.Count);
+		var steady = new GameObject("Steady").AddComponent<TextMesh>();
+		steady.gameObject.AddComponent<Pulser>();
+		Play.Do("wait 0.1");
+		Assert.Equal(Color.white, steady.color);
 		var camera = Toolkit.FindUICamera();
 		var avatar = camera.WorldToScreenPoint(Play.Find<AvatarController>().transform.position);
 		Assert.True(Mathf.Abs(avatar.x - 1.6f * 76.8f) < 1 && Mathf.Abs(avatar.y - (768 - 0.8f * 76.8f)) < 1, avatar.ToString());
@@ -164,17 +171,17 @@ public class ControlsTests {
 		var handlers = typeof(Localize).GetField("LanguageSwitchEvent", BindingFlags.Static | BindingFlags.NonPublic);
 		var original = Localize.Language;
 		try {
-			handlers.SetValue(null, null);
 			Play.Start();
+			var count = ((System.Delegate) handlers.GetValue(null)).GetInvocationList().Length;
 			Localize.Language = SystemLanguage.German;
 			Assert.Contains("text Menu/RandomDuel: Zufallsduell", Play.Do("look"));
 			Assert.Equal("logo_de", Play.Find<UILocalizedMesh>().meshFilter.mesh.name);
-			handlers.SetValue(null, null);
 			Play.Do("tap Level1", "wait 0.2");
 			var boards = Play.Find<BoardsController>().GetComponentsInChildren<MeshRenderer>();
 			Assert.All(boards, board => Assert.StartsWith("board_de", board.material.mainTexture.name));
+			Play.Start();
+			Assert.Equal(count, ((System.Delegate) handlers.GetValue(null)).GetInvocationList().Length);
 		} finally {
-			handlers.SetValue(null, null);
 			Localize.Language = original;
 		}
 	}

@@ -153,6 +153,8 @@ public class GameTests {
 		Play.Do("tap Level1", "wait 0.5");
 		var camera = Camera.main.transform;
 		var distance = Vector3.Distance(camera.position, Ball.transform.position);
+		Play.Do("press 200 500", "release", "move 400 500", "wait 0.1");
+		Assert.Equal(0, camera.position.x, 2);
 		Play.Do("press 200 500", "wait 0.1", "move 300 500", "wait 0.1", "move 400 500", "release");
 		Assert.True(camera.position.x > 0.5f, camera.position.ToString());
 		Assert.InRange(Vector3.Distance(camera.position, Ball.transform.position), distance - 0.1f, distance + 0.1f);
@@ -163,6 +165,13 @@ public class GameTests {
 		Play.Do("wait 0.5");
 		Assert.True(Vector3.Angle(camera.forward, Ball.transform.position - camera.position) < 5);
 		Assert.True(camera.position.y > 1, camera.position.ToString());
+		Play.Start();
+		Play.Do("tap Level1", "wait 0.5");
+		SmoothFollow.Instance.keepHeight = false;
+		var height = Camera.main.transform.position.y;
+		Ball.transform.position += new Vector3(0, 0, 3);
+		Play.Do("wait 0.5");
+		Assert.Equal(height, Camera.main.transform.position.y, 3);
 	}
 
 	[Fact]

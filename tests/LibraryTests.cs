@@ -13,10 +13,9 @@ public class LibraryTests {
 	[Fact]
 	public void LocalizeLoadsSwitchesAndFormats() {
 		var original = Localize.Language;
-		// handlers that destroyed scene objects of other tests left behind are set aside
-		var handlers = typeof(Localize).GetField("LanguageSwitchEvent", BindingFlags.Static | BindingFlags.NonPublic);
-		var earlier = handlers.GetValue(null);
-		handlers.SetValue(null, null);
+		typeof(Localize).GetField("allLocalizedData", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		Localize.Language = SystemLanguage.French;
+		Assert.Equal(SystemLanguage.French, Localize.Language);
 		Localize.Load(new TextAsset("ID;en;de\nT_SHOTS;$0 shots left;noch $0 Schüsse\nT_NAME;goal keeper;torwart\n"));
 		var switched = new List<SystemLanguage>();
 		Action<SystemLanguage> listener = language => switched.Add(language);
@@ -35,7 +34,6 @@ public class LibraryTests {
 		} finally {
 			Localize.LanguageSwitchEvent -= listener;
 			Localize.Language = original;
-			handlers.SetValue(null, earlier);
 		}
 	}
 
