@@ -13,6 +13,10 @@ public class EditAvatarController : MonoBehaviour {
 		this.transform.position += new Vector3 (0, -5, 0);
 	}
 
+	private void OnDisable () {
+		this.transform.position += new Vector3 (0, 5, 0);
+	}
+
 	private void Update () {
 		var playerName = this.textField.text;
 
@@ -21,6 +25,10 @@ public class EditAvatarController : MonoBehaviour {
 			this.saveButton.uiComponent.Enabled = false;
 
 			Singelton<ServiceClient>.Instance.CheckPlayerName (playerName, (JSONResult<bool> result) => {
+				if (playerName != this.lastCheckedName) {
+					return;
+				}
+
 				if (result.alert != null) {
 					this.hint.text = result.alert.message;
 				}

@@ -116,7 +116,7 @@ public class ManagedCache<V> where V: class
             }
         }
         
-        if (cache.Count >= maxEntries)
+        if (cleanup && cache.Count >= maxEntries)
         {
             Cleanup(1);
         }
@@ -199,22 +199,22 @@ public class ManagedCache<V> where V: class
             case CleanupStrategy.CLEANUP_BY_LAST_ADDED:
                 return delegate(CacheEntry<V> a, CacheEntry<V> b)
                 {
-                    return a.Added > b.Added ? 1 : -1;
+                    return a.Added.CompareTo(b.Added);
                 };
             case CleanupStrategy.CLEANUP_BY_LAST_ACCESS:
                 return delegate(CacheEntry<V> a, CacheEntry<V> b)
                 {
-                    return a.LastAccess > b.LastAccess ? 1 : -1;
+                    return a.LastAccess.CompareTo(b.LastAccess);
                 };
             case CleanupStrategy.CLEANUP_BY_REMAINING_TTL:
                 return delegate(CacheEntry<V> a, CacheEntry<V> b)
                 {
-                    return a.Rest() > b.Rest() ? 1 : -1;
+                    return a.Rest().CompareTo(b.Rest());
                 };
             case CleanupStrategy.CLEANUP_BY_ACCESS_COUNT:
                 return delegate(CacheEntry<V> a, CacheEntry<V> b)
                 {
-                    return a.AccessCount > b.AccessCount ? 1 : -1;
+                    return a.AccessCount.CompareTo(b.AccessCount);
                 };
             default:
                 throw new ArgumentException("unsupported cleanupStrategy");

@@ -285,7 +285,7 @@ public class SocialController : Singelton<SocialController> {
    * Returns true if the player could request new player info, otherwise false.
    */
   private bool ShouldUpdatePlayer() {
-    return Time.time - lastPlayerUpdate > INTERVAL_UPDATE_PLAYER;
+    return player != null && Time.time - lastPlayerUpdate > INTERVAL_UPDATE_PLAYER;
   }
   
   /*
@@ -330,7 +330,11 @@ public class SocialController : Singelton<SocialController> {
    * Removes cached player. (e. g. for logout)
    */
   public void DeletePlayer() {
+    if (player != null)
+      playerCache.Remove(player.id);
+    player = null;
     PlayerPrefs.DeleteKey(KEY_PLAYER);
+    PlayerPrefs.Save();
     print("deleted player");
   }
   

@@ -408,13 +408,14 @@ public static class Toolkit
         // Null and empty input return null instead of a digest.
         if (string.IsNullOrEmpty(s)) return null;
 
-        MD5 md5Hasher = new MD5CryptoServiceProvider();
+        using (MD5 md5Hasher = new MD5CryptoServiceProvider())
+        {
+            byte[] data = md5Hasher.ComputeHash(Encoding.UTF8.GetBytes(s));
 
-        byte[] data = md5Hasher.ComputeHash(Encoding.UTF8.GetBytes(s));
-
-        // BitConverter gives uppercase hex pairs joined by dashes; removing the dashes leaves 32
-        // uppercase characters for the 16-byte digest.
-        return BitConverter.ToString(data).Replace("-", string.Empty);
+            // BitConverter gives uppercase hex pairs joined by dashes; removing the dashes leaves 32
+            // uppercase characters for the 16-byte digest.
+            return BitConverter.ToString(data).Replace("-", string.Empty);
+        }
     }
 
     /// <summary>

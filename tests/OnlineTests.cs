@@ -160,6 +160,8 @@ public class OnlineTests : IDisposable {
 		Assert.Equal(new int?[] { Constants.ERROR_CODE_DUEL_NOT_FOUND, Constants.ERROR_CODE_PLAYER_NOT_FOUND, Constants.ERROR_CODE_REQUEST_FAILED }, codes);
 		Assert.DoesNotContain("gone", Play.Social.player.duels);
 		Assert.False(client.online);
+		Play.Start("{}", "http://127.0.0.1:9/");
+		Assert.DoesNotContain("NullReferenceException", Play.Log(() => Play.Do("wait 121")));
 	}
 
 	[Fact]
