@@ -11,10 +11,10 @@ public static class Helper {
   private static string lastAlertHash;
 
   private static bool actionListenerRegistered = false;
-  private static List<Action<string>> alertButtonActionStacḱ = new List<Action<string>>();
+  private static List<Action<string>> alertButtonActionStack = new List<Action<string>>();
 
   public static bool IsAlertShowing() {
-    return alertButtonActionStacḱ.Count > 0;
+    return alertButtonActionStack.Count > 0;
   }
 
   public static void ShowAlert(Notification notification, Action<string> buttonAction = null) {
@@ -28,7 +28,7 @@ public static class Helper {
     if (hash == lastAlertHash)
       return;
 
-    if (alertButtonActionStacḱ.Count >= MAX_ALERTS)
+    if (alertButtonActionStack.Count >= MAX_ALERTS)
       return;
 
     lastAlertHash = hash;
@@ -52,7 +52,7 @@ public static class Helper {
       actionListenerRegistered = true;
 
       Action<string> clickedAction = delegate(string button) {
-        Action<string> action = alertButtonActionStacḱ[alertButtonActionStacḱ.Count - 1];
+        Action<string> action = alertButtonActionStack[alertButtonActionStack.Count - 1];
         if (action != null)
           action(button);
         PopAlertAction();
@@ -65,10 +65,10 @@ public static class Helper {
         Alert.alertButtonClickEvent += clickedAction;
       }
     }
-    alertButtonActionStacḱ.Add(buttonAction);
+    alertButtonActionStack.Add(buttonAction);
   }
 
   public static void PopAlertAction() {
-    alertButtonActionStacḱ.RemoveAt(alertButtonActionStacḱ.Count - 1);
+    alertButtonActionStack.RemoveAt(alertButtonActionStack.Count - 1);
   }
 }
