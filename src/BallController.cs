@@ -79,19 +79,19 @@ public class BallController : Singelton<BallController> {
 		Vector3 shotHitDirection = (transform.position - hitPoint).normalized;
 
 		Vector3 horizontalShotHitDirection = new Vector3 (shotHitDirection.x, 0, shotHitDirection.z);
-		Vector3 shotHeight = new Vector3 (0, shotHitDirection.y + 0.3f, 0);
-		Vector3 shotDirection = (-0.1f * horizontalShotHitDirection + 0.7f * shotHeight + 1.5f * horizontalForward).normalized;
+		Vector3 shotHeight = new Vector3 (0, shotHitDirection.y + BallConfig.shotHeightOffset, 0);
+		Vector3 shotDirection = (BallConfig.horizontalShotDirectionInfluence * horizontalShotHitDirection + BallConfig.shotHeightInfluence * shotHeight + BallConfig.cameraInfluence * horizontalForward).normalized;
 		
 		dust.gameObject.SetActive(false);
 		dust.gameObject.SetActive(true);
 
-		Toolkit.PlayOneShot(kickClip, audio, volumeScale: force / 750f);
+		Toolkit.PlayOneShot(kickClip, audio, volumeScale: force / BallConfig.maxForce);
 
 		float sign = Mathf.Sign(Vector3.Cross (horizontalForward, horizontalShotHitDirection).y);
 		float horizontalAngle = sign * Vector3.Angle (horizontalForward, horizontalShotHitDirection) * Mathf.Deg2Rad;
 
-		float sideSpin = -horizontalAngle  * force * 0.25f;
-		float topSpin = shotHitDirection.y * force * 0.05f;
+		float sideSpin = -horizontalAngle  * force * BallConfig.horizontalTorqueAmount;
+		float topSpin = shotHitDirection.y * force * BallConfig.verticalTorqueAmount;
 
 		yield return new WaitForFixedUpdate ();
 
@@ -113,7 +113,7 @@ public class BallController : Singelton<BallController> {
 
 	void FixedUpdate() {
 		if (rigidbody.velocity.magnitude > 1) {
-			rigidbody.AddForce (0.005f * Vector3.Cross(rigidbody.velocity, rigidbody.angularVelocity));
+			rigidbody.AddForce (BallConfig.spinInfluence * Vector3.Cross(rigidbody.velocity, rigidbody.angularVelocity));
 		}
 	}
 

@@ -113,7 +113,7 @@ public class DuelController : MonoBehaviour {
 		try {
 			bool hit = (Singelton<GameController>.Instance.lastResult == BallController.ShootResult.Hit);
 			currentDuel.GetRecording(playerId)[index] = Singelton<BallController>.Instance.recording.recordedData;
-			currentDuel.GetResults(playerId)[index] = hit ? "hit" : "miss";
+			currentDuel.GetResults(playerId)[index] = hit ? Duel.RESULT_HIT : Duel.RESULT_MISS;
 
 		} catch (Exception ex) {
 			Helper.ShowAlert("Error", "Exception: " + ex);

@@ -229,17 +229,17 @@ public class GameController : Singelton<GameController> {
 			Vector2 mousePos = new Vector2(Input.mousePosition.x, Screen.height-Input.mousePosition.y);
 			if (buttonRect.Contains(mousePos) && Input.GetMouseButton(0)) {
 				if (phase != ShootPhase.Shooting) {
-					BallController.Instance.force = 200;
+					BallController.Instance.force = BallConfig.minForce;
 					Toolkit.PlayAudioClip(chargeClip, audio, false);
 				}
 				phase = ShootPhase.Shooting;
 				// OnGUI runs for several events a frame: the force grows once a frame
 				if (chargeFrame != Time.frameCount) {
 					chargeFrame = Time.frameCount;
-					BallController.Instance.force += 280 * Time.deltaTime;
+					BallController.Instance.force += BallConfig.gainForceSpeed * Time.deltaTime;
 				}
-				if (BallController.Instance.force > 750) {
-					BallController.Instance.force = 750;
+				if (BallController.Instance.force > BallConfig.maxForce) {
+					BallController.Instance.force = BallConfig.maxForce;
 					Shoot();
 				}
 			} else if (phase == ShootPhase.Shooting && buttonRect.Contains(mousePos) && Input.GetMouseButtonUp(0)) {
@@ -247,18 +247,18 @@ public class GameController : Singelton<GameController> {
 			} else {
 				Toolkit.StopAudioClip(audio, chargeClip);
 				phase = ShootPhase.Aiming;
-				BallController.Instance.force = 200;
+				BallController.Instance.force = BallConfig.minForce;
 			}
 
 			if (phase == ShootPhase.Shooting) {
 				// draw force bar
 				Vector2 barSize = new Vector2(buttonSize.x, buttonSize.y*1.2f);
 				Vector2 barPos = new Vector2(buttonPos.x, buttonPos.y-buttonSize.y/2-barSize.y/2);
-				float forceFactor = Mathf.Clamp01((BallController.Instance.force-200)/550);
+				float forceFactor = Mathf.Clamp01((BallController.Instance.force-BallConfig.minForce)/(BallConfig.maxForce-BallConfig.minForce));
 				GUI.DrawSprite(new Rect(barPos.x, barPos.y, barSize.x, barSize.y), BallController.Instance.forceBarEmpty);
 				GUI.DrawSpriteWithTexOffset(new Rect(barPos.x, barPos.y+(barSize.y-forceFactor*barSize.y), barSize.x, barSize.y), BallController.Instance.forceBarFull, new Vector2(0, -(1-forceFactor)));
 				if (showLastHitPoint && BallController.Instance.lastForce != 0) {
-					float lastFactor = Mathf.Clamp01((BallController.Instance.lastForce-200)/550);
+					float lastFactor = Mathf.Clamp01((BallController.Instance.lastForce-BallConfig.minForce)/(BallConfig.maxForce-BallConfig.minForce));
 					float markWidth = barSize.x;
 					float markHeight = barSize.x/8;
 					GUI.DrawSprite(new Rect(barPos.x, barPos.y+(barSize.y-lastFactor*barSize.y)-markHeight/2, markWidth, markHeight), BallController.Instance.forceBarMark);
