@@ -31,8 +31,7 @@ public class GoalVariationController : MonoBehaviour {
 		Debug.Log("setting mesh for index "+index);
 		
 		var config = goalConfigs[index%goalConfigs.Length];
-		Mesh mesh;
-		mesh = GoalWallMeshFactory.CreateSingleHoleMesh(template, config.hole, config.radius);
+		Mesh mesh = GoalWallMeshFactory.CreateSingleHoleMesh(template, config.hole, config.radius);
 		if (wall.GetComponent<MeshFilter>().sharedMesh != template) Destroy(wall.GetComponent<MeshFilter>().sharedMesh);
 		wall.GetComponent<MeshFilter>().sharedMesh = mesh;
 		wall.GetComponent<MeshCollider>().sharedMesh = wall.GetComponent<MeshFilter>().sharedMesh;

@@ -48,17 +48,16 @@ public static class MeshFactory
 
 		var start = startAngle * Mathf.Deg2Rad;
 		var end = endAngle * Mathf.Deg2Rad;
-		// Holds the angular span in radians; because of Abs, an end angle below the start still
-		// sweeps forward from the start angle.
-		var radius = Mathf.Abs(end - start);
+		// Because of Abs, an end angle below the start still sweeps forward from the start angle.
+		var span = Mathf.Abs(end - start);
 
 		// The inclusive bound adds sections + 1 vertex pairs, so a full circle repeats its first
 		// pair at the end instead of wrapping triangle indices back to 0.
 		for (var i = 0; i <= sections; i ++)
 		{
 			var progress = i / (float) sections;
-			var cSin = Mathf.Sin(start + progress * radius);
-			var cCos = Mathf.Cos(start + progress * radius);
+			var cSin = Mathf.Sin(start + progress * span);
+			var cCos = Mathf.Cos(start + progress * span);
 
 			vertices.Add(new Vector3 (cSin * outerRadius, cCos * outerRadius, 0));
 			uv.Add(new Vector2(1, progress));
